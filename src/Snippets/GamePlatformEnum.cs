@@ -1,0 +1,9 @@
+namespace Snippets
+{
+    /// <summary>
+    /// Target platforms.
+    /// </summary>
+    public enum GamePlatformEnum { WindowsPhone, Windows, WindowsRT, IPhone, Android, PSM }
+
+ 
+}

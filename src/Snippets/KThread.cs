@@ -1,0 +1,33 @@
+using System.Threading;
+
+
+namespace Snippets
+{
+    class KThread
+    {
+
+        public KThread(KThreadStart startFunc)
+        {
+            ThreadStart tt = startFunc.Invoke;
+                thread = new Thread(tt);
+        }
+
+        Thread thread;
+
+        public void Start()
+        {
+            if (thread != null)
+            {
+                thread.Start();
+            }
+        }
+
+        public void setName(string name)
+        {
+            if (thread != null)
+            {
+                thread.Name = name;
+            }
+        }
+    }
+}

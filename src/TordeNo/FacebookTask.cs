@@ -1,0 +1,14 @@
+namespace TordeNo
+{
+    /// <summary>
+    /// Pending Facebook background job.
+    /// </summary>
+    public enum FacebookTask
+    {
+        None,
+        UpdateFriendList,
+        UpdateFriendScores
+    }
+
+ 
+}

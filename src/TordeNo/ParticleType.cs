@@ -1,0 +1,11 @@
+namespace TordeNo
+{
+    /// <summary>
+    /// Kinds of particle effect.
+    /// </summary>
+    public enum ParticleType {WalkSmoke}
+
+ 
+
+ 
+}

@@ -1,0 +1,10 @@
+namespace TordeNo
+{
+    class RatHole
+    {
+        public int x;
+        public int y;
+        public int dir;
+
+    }
+}
