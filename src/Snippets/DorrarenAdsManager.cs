@@ -200,8 +200,8 @@ namespace Snippets
 
     private void retrieveDorrarenAdsResponse()
     {
-      Uri uri = new Uri(String.Format("http://online.example/ads/dorrarenAds/requestAdAndroid.php?aid={0}&v=0&dsha={1}&cnt={2}&co={3}&random={4}",
-          appID, userHash, advertRetrievedCount++, country, cpp.rand()));
+      Uri uri = new Uri(GoogleTracker.serverAddress(String.Format("http://online.example/ads/dorrarenAds/requestAdAndroid.php?aid={0}&v=0&dsha={1}&cnt={2}&co={3}&random={4}",
+          appID, userHash, advertRetrievedCount++, country, cpp.rand())));
 
       DorrarenTTPClient client = new DorrarenTTPClient();
       client.GETAsync(uri.AbsoluteUri, new Action<byte[], Exception>(receiveURLData));

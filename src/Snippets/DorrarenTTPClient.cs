@@ -187,7 +187,7 @@ namespace Snippets
                 sendArgs.Completed += this.sendCompletedCallback;
                 this.sendDone.Reset();
 
-                socket.SendAsync(sendArgs);
+                if (!socket.SendAsync(sendArgs)) this.sendDone.Set();
                 this.sendDone.WaitOne();
 
                 //we have sent, now receive!
@@ -207,7 +207,7 @@ namespace Snippets
                     long oldLength = ms.Length;
 
                     this.recvDone.Reset();
-                    socket.ReceiveAsync(recvArgs);
+                    if (!socket.ReceiveAsync(recvArgs)) this.receiveCompletedCallback(socket, recvArgs);
                     this.recvDone.WaitOne();
 
                     //event was set, check to see if we should continue
@@ -352,10 +352,10 @@ namespace Snippets
 
                 this.requestDone.Reset();
 
-                s.ConnectAsync(args);
+                if (!s.ConnectAsync(args)) this.connectCallback(s, args);
 
-                //returns true if attempting the connection, returns false if it couldn't even attenpt a connection
-                //if so, the callback will never get called!
+                //returns true if the connection is pending, false if it completed at once
+                //if so, the callback is never called, so it is called here (as for send and receive)
 
                 // enter the Async callback chain!
 

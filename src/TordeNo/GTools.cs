@@ -705,5 +705,19 @@ namespace TordeNo
 			// difficulty 3 gives 16.
 			return baseValue + g.partida.dificultat * difficultyExtra;
 		}
+
+		/// <summary>
+		/// Hints of the older hint store: five per "hint5" pack bought and one per Facebook gift.
+		/// This game spends no hints.
+		/// </summary>
+		public static int getRemainingHints ()
+		{
+			int hints = g.inAppManager.countPurchasedItemsStartingWith ("hint5") * 5;
+			if (g.cfg.facebookLoginGift)
+				hints++;
+			if (g.cfg.facebookLikeGift)
+				hints++;
+			return hints;
+		}
 	}
 }

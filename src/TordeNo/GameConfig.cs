@@ -16,6 +16,7 @@ namespace TordeNo
 		public string facebookId;
 		public string facebookAccessToken = "";
 		public ControlMethod controlMethod;
+		public int sensitivity;
 	
 		public string country;
 		public string selectedCountry;

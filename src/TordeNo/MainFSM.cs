@@ -28,7 +28,7 @@ namespace TordeNo
 		
 		public void Initialize ()
 		{
-			TouchPanel.EnabledGestures = GestureType.Tap | GestureType.Hold | GestureType.HorizontalDrag | GestureType.Pinch;
+			TouchPanel.EnabledGestures = GestureType.Tap | GestureType.Hold | GestureType.HorizontalDrag | GestureType.FreeDrag | GestureType.Pinch;
 		}
 
 
@@ -129,6 +129,25 @@ namespace TordeNo
 
 		public void initPlayTombstone()
 		{
+		}
+
+		/// <summary>
+		/// Level number of a slot of the older level screen, numbered as GameProgress numbers
+		/// levels (world * 10 + level).
+		/// </summary>
+		public int getRealLevel(int world, int sublevel)
+		{
+			return world * g.NumLevelsPerWorld + sublevel;
+		}
+
+		/// <summary>
+		/// Starts the level picked on the older level screen, as MenuLevel does.
+		/// </summary>
+		public void initGame()
+		{
+			g.currentLevel = g.currentSubLevel;
+			GTools.startLevelOrTipMenu();
+			GameStorage.eraseTombstone();
 		}
 
 		void genericChecker()
@@ -362,7 +381,7 @@ namespace TordeNo
 
 		bool canSaveTombstone()
 		{
-			if(g.partida.ingameMenuStatus == IngameMenuStatus.NOT_IN_MENU)
+			if(g.partida.ingameMenuStatus == IngameMenuStatus.None)
 				return true;
 			if(g.partida.ingameMenuStatus == IngameMenuStatus.PauseMenu)
 				return true;

@@ -100,7 +100,7 @@ namespace TordeNo
 			// top-left corner.
 			Vector2 orig = new Vector2(r.Width / 2, r.Height / 2);
 
-			if (g.cfg.controlMethod != CONTROL_METHOD.ARROWS)
+			if (g.cfg.controlMethod != ControlMethod.Tap)
 				return;
 
 			if (g.currentWorld != 0)

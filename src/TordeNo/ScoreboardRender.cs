@@ -105,7 +105,7 @@ namespace TordeNo
 					livesText);
 
 
-				if (g.interPartida.type == TypePartida.NORMAL)
+				if (g.interPartida.type == PartidaType.Normal)
 				{
 					g.guiSpriteBatch.Draw(
 						tex, 
@@ -139,7 +139,7 @@ namespace TordeNo
 			float alpha;
 			int offset = 80;
 
-			if (g.interPartida.type == TypePartida.NORMAL)
+			if (g.interPartida.type == PartidaType.Normal)
 				return;
 
 			if (g.cfg.noAdvertsPurchased)

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Snippets.Iab;
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
@@ -98,7 +97,7 @@ namespace TordeNo
             base.OnDeactivated(sender, args);
         }
 
-        protected override void OnExiting(Object sender, EventArgs args)
+        protected override void OnExiting(Object sender, ExitingEventArgs args)
         {
             // Runs the deactivation path as well, so exit also gets any pause or save handling
             // that deactivation does.

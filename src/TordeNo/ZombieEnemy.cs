@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Snippets;
 using Snippets.Facebook;
-using Snippets.Persistent;
 
 namespace TordeNo
 {

@@ -130,7 +130,7 @@ namespace TordeNo
 		#endregion
 
 		#region MAP_GRAPHICS
-
+		public static TileMap map;
 		#endregion
 		#region OBJECT_GRAPHICS
 		public static class model
@@ -163,6 +163,11 @@ namespace TordeNo
 			public static Texture2D gifTizLogo;
 			public static Texture2D gifTizLogoBadge;
 			public static Texture2D gifTizLogoWarning;
+			public static Texture2D backButton, creditsContainer, facebookHolder, header, levelButton, levelLock, mainMenuContainer, thumbContainer, worldButton;
+		}
+		public static class img
+		{
+			public static Texture2D backgroundMenuImage;
 		}
 		#endregion
 		#region GAMEPLAY_DATA
@@ -171,6 +176,7 @@ namespace TordeNo
 		
 		public static int currentWorld;
 		public static int currentLevel;
+		public static int currentSubLevel;
 		#endregion
 
 		#region GRAPHICS

@@ -1,5 +1,6 @@
 using TordeNo;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using Snippets;
 
@@ -25,6 +26,11 @@ namespace TordeNo.Gui
 			
 			if(draw)
 				RectangleDrawer.draw(g.spriteBatch, rect, new Color(255, 0, 255, 192));
+		}
+
+		public static void place(string menuID, SpriteBatch spriteBatch, Rectangle rect)
+		{
+			place(menuID, rect);
 		}
 	}
 }

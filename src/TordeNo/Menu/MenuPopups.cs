@@ -355,7 +355,7 @@ class MenuPopups : GenericMenu
 			dRect.X = g.guiWidth / 2 - dRect.Width / 2;
 			dRect.Y = 240;
 
-			if (g.cfg.controlMethod == ControlMethod.VirtualPad)
+			if (g.cfg.controlMethod == ControlMethod.Tap)
 			{
 				g.game3dViewport = new Viewport(0, 80, g.guiWidth, g.guiHeight - 80);
 				Render.drawArrows(true);

@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.Media;
 using Snippets;
 using Snippets.Facebook;
 using TordeNo;
-using TordeNo.Levels;
 using TordeNo.Gui;
 using TordeNo.Menu;
 using AdBuddizBindings;

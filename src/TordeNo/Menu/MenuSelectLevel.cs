@@ -22,7 +22,7 @@ namespace TordeNo.Menu {
         public override void Update(TordeNoTime gameTime) {
             if (g.backPressed) {
                 g.backPressed = false;
-                Sound.playSfx(g.sfx.menuBack, 1);
+                Sound.playSfx(Sound.back, 1);
                 g.menuManager.back();
             }
             string ret;
@@ -36,9 +36,9 @@ namespace TordeNo.Menu {
 					// world 2 needs 16 beaten levels. This test must match the padlock test in
 					// renderOptions.
 					if (g.currentWorld * 8 > g.progress.beatenLevels) {
-	                    Sound.playSfx(g.sfx.menuBack, 1);
+	                    Sound.playSfx(Sound.back, 1);
                     } else {
-						Sound.playSfx(g.sfx.menuSelect,1);				
+						Sound.playSfx(Sound.accept,1);				
 						g.menuManager.addMenu(new MenuSelectSublevel());
                     }
                 }
@@ -145,7 +145,7 @@ namespace TordeNo.Menu {
 				}
 
                 InvisibleButton.place(name, g.guiSpriteBatch, rect);
-                g.adiFont.print(g.guiSpriteBatch, rect.X + rect.Width/2, rect.Y + 26, txt, PrintFlags.Centered);
+                g.menuFont.print(g.guiSpriteBatch, rect.X + rect.Width/2, rect.Y + 26, txt, PrintFlags.Centered);
 
 				if (locked) {
 					g.guiSpriteBatch.Draw(g.ui.levelLock,
@@ -179,8 +179,8 @@ namespace TordeNo.Menu {
             Rectangle rect = new Rectangle(0, 0, g.guiWidth, g.guiHeight);
             g.guiSpriteBatch.Draw(g.img.backgroundMenuImage, rect, Color.Gray);
             g.guiSpriteBatch.Draw(g.ui.header, new Rectangle(0, 104, g.guiWidth, g.ui.header.Height), Color.White);
-            g.adiFont.setScale(0.7f, 0.7f);
-            g.adiFont.print(g.guiSpriteBatch,
+            g.menuFont.setScale(0.7f, 0.7f);
+            g.menuFont.print(g.guiSpriteBatch,
                 g.guiWidth / 2, 117,
                 "SELECT LEVEL", PrintFlags.Centered | PrintFlags.ColorizeShadow);
 

@@ -35,7 +35,7 @@ namespace TordeNo.Menu {
         public override void Update(TordeNoTime gameTime) {
             if (g.backPressed) {
                 g.backPressed = false;
-                Sound.playSfx(g.sfx.menuBack, 1);
+                Sound.playSfx(Sound.back, 1);
                 g.menuManager.back();
             }
 
@@ -48,10 +48,10 @@ namespace TordeNo.Menu {
 					g.currentSubLevel = cpp.atoi(ret.Substring(5));
 					// Uses the same lock test as the grey tint in renderOptions, so a greyed level
 					// only plays the refusal sound.
-					if (GTools.isLevelLocked(g.currentWorld, g.currentSubLevel)) {
-	                    Sound.playSfx(g.sfx.menuBack, 1);
+					if (g.progress.isLevelLocked(g.currentWorld, g.currentSubLevel)) {
+	                    Sound.playSfx(Sound.back, 1);
 					} else {
-						Sound.playSfx(g.sfx.menuSelect,1);		
+						Sound.playSfx(Sound.accept,1);		
 						g.mainFSM.initGame();
 					}
                 }
@@ -131,7 +131,7 @@ namespace TordeNo.Menu {
 
 			for (int i = 0; i < 8; i++) {
 				Color col = Color.White;
-				bool locked = GTools.isLevelLocked(g.currentWorld, i);
+				bool locked = g.progress.isLevelLocked(g.currentWorld, i);
 				if (locked) {
 					// Locked levels draw their frame and thumbnail at half brightness, while the
 					// button itself stays white.
@@ -156,8 +156,8 @@ namespace TordeNo.Menu {
 
                 InvisibleButton.place(name, g.guiSpriteBatch, rect);
 
-                g.adiFont.setScale(0.4f, 0.4f);
-                g.adiFont.print(g.guiSpriteBatch, pt.X + tex.Width / 2, pt.Y + 15, txt, PrintFlags.Centered | PrintFlags.ColorizeShadow);
+                g.menuFont.setScale(0.4f, 0.4f);
+                g.menuFont.print(g.guiSpriteBatch, pt.X + tex.Width / 2, pt.Y + 15, txt, PrintFlags.Centered | PrintFlags.ColorizeShadow);
 
 
 				if (locked) {
@@ -186,8 +186,8 @@ namespace TordeNo.Menu {
             Rectangle rect = new Rectangle(0, 0, g.guiWidth, g.guiHeight);
             g.guiSpriteBatch.Draw(g.img.backgroundMenuImage, rect, Color.Gray);
             g.guiSpriteBatch.Draw(g.ui.header, new Rectangle(0, 104, g.guiWidth, g.ui.header.Height), Color.White);
-            g.adiFont.setScale(0.7f, 0.7f);
-            g.adiFont.print(g.guiSpriteBatch,
+            g.menuFont.setScale(0.7f, 0.7f);
+            g.menuFont.print(g.guiSpriteBatch,
                 g.guiWidth / 2, 117,
                 string.Format("LEVEL {0}",g.currentWorld+1), PrintFlags.Centered | PrintFlags.ColorizeShadow);
 			

@@ -20,7 +20,7 @@ namespace TordeNo.Menu {
         public override void Update(TordeNoTime gameTime) {
             if (g.backPressed) {
                 g.backPressed = false;
-                Sound.playSfx(g.sfx.menuBack, 1);
+                Sound.playSfx(Sound.back, 1);
                 g.menuManager.back();
             }
 			
@@ -28,7 +28,7 @@ namespace TordeNo.Menu {
             if (MenuGenerator.RtUpdate(out ret)) {
 				switch (ret) {
 					case "hint5":
-						Sound.playSfx(g.sfx.menuSelect,1);		
+						Sound.playSfx(Sound.accept,1);		
 						string id1 = TordeNo.g.inAppManager.getFirstAvailableOf("hint5");
 						if (id1 != null) {
 							g.inAppManager.purchaseProduct(id1);
@@ -39,7 +39,7 @@ namespace TordeNo.Menu {
 						}
 						break;
 					case "infinite":
-						Sound.playSfx(g.sfx.menuSelect,1);		
+						Sound.playSfx(Sound.accept,1);		
 						string id2 = TordeNo.g.inAppManager.getFirstAvailableOf("hintInf");
 						if (id2 != null) {
 							g.inAppManager.purchaseProduct(id2);
@@ -50,10 +50,10 @@ namespace TordeNo.Menu {
 						// The login is only flagged here. Draw starts it later, outside the
 						// button-handling pass.
 						facebookCallAuthenticate = true;
-						Sound.playSfx(g.sfx.menuSelect,1);		
+						Sound.playSfx(Sound.accept,1);		
 						break;
 					case "facebookLike":
-						Sound.playSfx(g.sfx.menuSelect,1);		
+						Sound.playSfx(Sound.accept,1);		
 						g.cfg.facebookLikeGift = true;
 						// After the like gift is set, the hint texts and options are hidden for
 						// the rest of this screen's life, leaving only Back.
@@ -79,9 +79,9 @@ namespace TordeNo.Menu {
 			rect.Inflate(2,2);
             InvisibleButton.place(key, g.guiSpriteBatch, rect);
 			
-			g.adiFont.setScale(0.55f);
+			g.menuFont.setScale(0.55f);
 
-            g.adiFont.print(g.guiSpriteBatch,
+            g.menuFont.print(g.guiSpriteBatch,
                 g.guiWidth / 2, 
 				y + 18,
 				text, PrintFlags.Centered | PrintFlags.ColorizeShadow);
@@ -91,12 +91,12 @@ namespace TordeNo.Menu {
             MenuGenerator.RtDraw();
 
 			if (!blockPrintRemainingHints) {
-				g.adiFont.setScale (0.6f);
-                g.adiFont.print(g.guiSpriteBatch,
+				g.menuFont.setScale (0.6f);
+                g.menuFont.print(g.guiSpriteBatch,
                     g.guiWidth / 2,
                     110,
                     "All purchases remove adverts", PrintFlags.Centered | PrintFlags.ColorizeShadow);
-                g.adiFont.print(g.guiSpriteBatch,
+                g.menuFont.print(g.guiSpriteBatch,
                     g.guiWidth / 2,
                     150,
                     "Available hints: " + GTools.getRemainingHints(), PrintFlags.Centered | PrintFlags.ColorizeShadow);

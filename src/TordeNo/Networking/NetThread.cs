@@ -28,7 +28,7 @@ namespace TordeNo.Networking
 
         public static void start()
         {
-            webServiceAddress = string.Format("http://online.gameservice.example/pacman/{0}/v{1}/", PlatformInfo.getStoreSmallName(), 3);
+            webServiceAddress = GoogleTracker.serverAddress(string.Format("http://online.gameservice.example/pacman/{0}/v{1}/", PlatformInfo.getStoreSmallName(), 3));
             thread = null;
             restartIfNotRunning();
         }
@@ -271,7 +271,7 @@ namespace TordeNo.Networking
             }
             else
             {
-                url = "http://online.gameservice.example/" + nm.phpFile;
+                url = GoogleTracker.serverAddress("http://online.gameservice.example/" + nm.phpFile);
             }
 
 

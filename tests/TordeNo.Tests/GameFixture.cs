@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TordeNo.Tests
+{
+	/// <summary>
+	/// The program started as Android starts it (its entry point, on a thread of its own, with a fresh private
+	/// folder), driven from the tests through the game thread: taps go into MonoGame's touch panel as the device does.
+	/// </summary>
+	public class GameFixture : IDisposable
+	{
+		public static readonly string home = Path.Combine(Path.GetTempPath(), "tordeno-tests-" + Guid.NewGuid().ToString("N"));
+		public Thread gameThread;
+
+		public GameFixture()
+		{
+			Environment.SetEnvironmentVariable("HOME", home);
+			Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.Combine(home, "Documents"));
+			gameThread = new Thread(() => typeof(XNAMain).Assembly.EntryPoint.Invoke(null, null));
+			gameThread.IsBackground = true;
+			gameThread.Start();
+			for (int n = 0; g.activity == null && n < 3000; n++)
+				Thread.Sleep(20);
+			waitFor(() => g.status == FSMStatus.FSM_MENU && g.menuManager.getCurrentMenu() != null, 120);
+		}
+
+		public static string saveFile(string name)
+		{
+			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), name);
+		}
+
+		/// <summary>Runs f on the game thread, between two frames, and gives back its result.</summary>
+		public T onGame<T>(Func<T> f)
+		{
+			T result = default(T);
+			Exception error = null;
+			using (ManualResetEventSlim done = new ManualResetEventSlim())
+			{
+				g.activity.RunOnUiThread(() =>
+				{
+					try { result = f(); }
+					catch (Exception e) { error = e; }
+					done.Set();
+				});
+				Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "the game loop stopped");
+			}
+			if (error != null)
+				throw new Exception("on the game thread", error);
+			return result;
+		}
+
+		public void onGame(Action a)
+		{
+			onGame(() => { a(); return 0; });
+		}
+
+		public void frames(int n)
+		{
+			int end = onGame(() => g.nFrames) + n;
+			waitFor(() => g.nFrames >= end);
+		}
+
+		public void waitFor(Func<bool> condition, int seconds = 30)
+		{
+			DateTime end = DateTime.Now.AddSeconds(seconds);
+			while (!onGame(condition))
+			{
+				Assert.True(DateTime.Now < end, "timed out");
+				Thread.Sleep(20);
+			}
+		}
+
+		static readonly MethodInfo addEvent = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) });
+
+		/// <summary>A finger on the screen at (x, y) of the 480x800 screen; up after the given frames.</summary>
+		public void touch(float x, float y, int framesDown = 2, float toX = float.NaN, float toY = float.NaN)
+		{
+			onGame(() => addEvent.Invoke(null, new object[] { 1, TouchLocationState.Pressed, new Vector2(x, y) }));
+			frames(framesDown);
+			if (!float.IsNaN(toX))
+			{
+				for (int n = 1; n <= 4; n++)
+				{
+					Vector2 at = new Vector2(x + (toX - x) * n / 4, y + (toY - y) * n / 4);
+					onGame(() => addEvent.Invoke(null, new object[] { 1, TouchLocationState.Moved, at }));
+					frames(1);
+				}
+				x = toX; y = toY;
+			}
+			onGame(() => addEvent.Invoke(null, new object[] { 1, TouchLocationState.Released, new Vector2(x, y) }));
+			frames(3);
+		}
+
+		public void tap(float x, float y)
+		{
+			touch(x, y);
+		}
+
+		public void Dispose()
+		{
+			if (gameThread.IsAlive)
+				onGame(() => g.mainFSM.Exit());
+			gameThread.Join(TimeSpan.FromSeconds(30));
+		}
+	}
+
+	[CollectionDefinition("game")]
+	public class GameCollection : ICollectionFixture<GameFixture>
+	{
+	}
+}
+
+namespace TordeNo.Tests
+{
+	/// <summary>The jobs run one after another in one running game, in the order of their names (J01 ... Z25, the exit).</summary>
+	public class ByName : Xunit.Sdk.ITestCaseOrderer
+	{
+		public System.Collections.Generic.IEnumerable<TTestCase> OrderTestCases<TTestCase>(System.Collections.Generic.IEnumerable<TTestCase> testCases) where TTestCase : Xunit.Abstractions.ITestCase
+		{
+			return System.Linq.Enumerable.OrderBy(testCases, t => t.TestMethod.Method.Name, StringComparer.Ordinal);
+		}
+	}
+
+	[Collection("game"), TestCaseOrderer("TordeNo.Tests.ByName", "TordeNo.Tests")]
+	public partial class GameJobs
+	{
+		readonly GameFixture game;
+
+		public GameJobs(GameFixture fixture)
+		{
+			game = fixture;
+		}
+	}
+}
