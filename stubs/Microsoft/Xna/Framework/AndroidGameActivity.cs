@@ -30,15 +30,22 @@ namespace Microsoft.Xna.Framework
 			private static extern IntPtr SDL_JoystickOpen(int deviceIndex);
 			[DllImport("libSDL2-2.0.so.0")]
 			private static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+			[DllImport("libSDL2-2.0.so.0")]
+			private static extern uint SDL_GetMouseState(out int x, out int y);
 
 			private IntPtr backKey;
-			private MouseState lastMouse;
+			private bool lastEscape;
+			private bool lastDown;
+			private Vector2 lastPosition;
 
 			public Device(Game game) : base(game)
 			{
+				// The phone's screen is a 480x800 portrait window: SDL cannot make MonoGame's first (800x480) window
+				// full-screen where there is no window manager (Xvfb), it would stay landscape.
 				GraphicsDeviceManager graphics = (GraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager));
 				graphics.PreferredBackBufferWidth = 480;
 				graphics.PreferredBackBufferHeight = 800;
+				graphics.IsFullScreen = false;
 				// The phone's keys are a virtual game controller (SDL_JOYSTICK_TYPE_GAMECONTROLLER), as GamePad Back on Android.
 				backKey = SDL_JoystickOpen(SDL_JoystickAttachVirtual(1, 6, 15, 0));
 			}
@@ -61,19 +68,24 @@ namespace Microsoft.Xna.Framework
 				while (Activity.uiActions.TryDequeue(out action))
 					action();
 
-				SDL_JoystickSetVirtualButton(backKey, BackButton, (byte)(Keyboard.GetState().IsKeyDown(Keys.Escape) ? 1 : 0));
+				// A press of Escape is one press of Back: pressed for the next frame only.
+				bool escape = Keyboard.GetState().IsKeyDown(Keys.Escape);
+				SDL_JoystickSetVirtualButton(backKey, BackButton, (byte)(escape && !lastEscape ? 1 : 0));
+				lastEscape = escape;
 
-				// The left mouse button is one finger on the screen.
-				MouseState mouse = Mouse.GetState();
-				Vector2 position = new Vector2(mouse.X, mouse.Y);
-				bool down = mouse.LeftButton == ButtonState.Pressed, wasDown = lastMouse.LeftButton == ButtonState.Pressed;
-				if (down && !wasDown)
+				// The left mouse button is one finger on the screen. SDL's own window mouse state, as MonoGame's
+				// Mouse (SDL's global state) does not follow a drag under Xvfb.
+				int x, y;
+				bool down = (SDL_GetMouseState(out x, out y) & 1) != 0;
+				Vector2 position = new Vector2(x, y);
+				if (down && !lastDown)
 					touch(TouchLocationState.Pressed, position);
-				else if (down && mouse.Position != lastMouse.Position)
+				else if (down && position != lastPosition)
 					touch(TouchLocationState.Moved, position);
-				else if (!down && wasDown)
+				else if (!down && lastDown)
 					touch(TouchLocationState.Released, position);
-				lastMouse = mouse;
+				lastDown = down;
+				lastPosition = position;
 			}
 
 			private static void touch(TouchLocationState state, Vector2 position)
