@@ -7,10 +7,11 @@ namespace Snippets
 {
 	/// <summary>
 	/// Bitmap font drawn with a SpriteBatch from one texture: a grid of cellW x cellH cells, cols a
-	/// row, glyphs in character order from ' ' (32) to 127. Each glyph advances one cell width
-	/// (scaled) plus interletterSpace; ' ' advances spaceWidth. The scale set by setScale (times the
-	/// base scale) always applies; the default colour applies with PrintFlags.Colorize (without it
-	/// the text is white, faded by the default colour's alpha) and setAlpha with PrintFlags.Alpha.
+	/// row, glyphs in character order from ' ' (32) to 127, each left-aligned in its cell. Each glyph
+	/// advances its width (up to its cell's last opaque column, measured at load, scaled) plus
+	/// interletterSpace; ' ' advances spaceWidth. The scale set by setScale (times the base scale)
+	/// always applies; the default colour applies with PrintFlags.Colorize (without it the text is
+	/// white, faded by the default colour's alpha) and setAlpha with PrintFlags.Alpha.
 	/// </summary>
 	public class KFont2
 	{
@@ -26,6 +27,7 @@ namespace Snippets
 	
 	private Texture2D tex;
 	private int cellW, cellH, cols, nGlyphs;
+	private int[] widths;
 	private Vector2 scale = Vector2.One;
 	private Vector2 baseScale = Vector2.One;
 	private Color defaultColor = Color.White;
@@ -48,6 +50,14 @@ namespace Snippets
 		nGlyphs = cols * (tex.Height / cellH);
 		spaceWidth = cellW / 2;
 		fixedFontSize = cellW;
+		Color[] px = new Color[tex.Width * tex.Height];
+		tex.GetData(px);
+		widths = new int[nGlyphs];
+		for (int n = 0; n < nGlyphs; n++)
+			for (int cx = 0; cx < cellW; cx++)
+				for (int cy = 0; cy < cellH; cy++)
+					if (px[(n / cols * cellH + cy) * tex.Width + n % cols * cellW + cx].A != 0)
+						widths[n] = cx + 1;
 	}
 	
 	public void setNonPrintableCharacterCallback(NonPrintableCharacterCallback callback)
@@ -152,7 +162,7 @@ namespace Snippets
 				advance = spaceWidth * s.X;
 			else if (n > 0 && n < nGlyphs)
 			{
-				advance = cellW * s.X;
+				advance = widths[n] * s.X;
 				if (batch != null)
 				{
 					Rectangle src = new Rectangle(n % cols * cellW, n / cols * cellH, cellW, cellH);

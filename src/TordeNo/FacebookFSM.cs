@@ -255,7 +255,7 @@ namespace TordeNo
 			// Pedir un stream (solo el primer intento)
 			user.streamRequested = true;			
 
-			string url = facebookWrapper.getImageURL(user.id, "square", false);
+			string url = Snippets.GoogleTracker.serverAddress(facebookWrapper.getImageURL(user.id, "square", false));
 			HttpClient client = new HttpClient();
 			var imageStreamReader = await client.GetByteArrayAsync(url);			
 			byte[] imageData = imageStreamReader;

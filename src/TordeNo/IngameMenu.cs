@@ -78,8 +78,7 @@ namespace TordeNo
 					g.partida.ingameMenuStatus = IngameMenuStatus.None;
 					break;
 				// Arcade continue charges nContinues * 2 after the increment, e.g. 2 on the first,
-				// 4 on the second. The label shows 1 + nContinues before the increment, i.e. 1
-				// then 2.
+				// 4 on the second, as the label shows.
 				case "continueArcade":
 					Control.disableTouchUntilFingersOut();
 					Sound.playSfx(Sound.accept);
@@ -169,7 +168,7 @@ namespace TordeNo
 			if (g.interPartida.type == PartidaType.Normal) {
 				return 1;
 			} else {
-				return 1 + g.interPartida.nContinues;
+				return 2 * (1 + g.interPartida.nContinues);
 			}
 		}
 		

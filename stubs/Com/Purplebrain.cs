@@ -1,6 +1,6 @@
 // Stand-in for the AdBuddiz interstitial SDK (Com.Purplebrain.Adbuddiz.Sdk) and the Giftiz rewards SDK
 // (Com.Purplebrain.Giftiz.Sdk). AdBuddiz never has an ad: caching ends, a few seconds later on a thread-pool
-// thread, in DidFailToShowAd. Giftiz keeps its button invisible and does nothing.
+// thread, in DidFailToShowAd. Giftiz keeps its button invisible and prints a completed mission.
 using System.Threading.Tasks;
 using Android.App;
 
@@ -54,6 +54,7 @@ namespace Com.Purplebrain.Giftiz.Sdk
 
 		public static void MissionComplete(Activity activity)
 		{
+			System.Console.WriteLine("giftiz: mission complete");
 		}
 
 		public static class Inner

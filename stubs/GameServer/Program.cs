@@ -1,5 +1,6 @@
 // Stand-in for the game's web service (hello.php, debugLog.php, ... under /pacman/<store>/v3/), its ad server
-// (/ads/dorrarenAds/requestAdAndroid.php) and the analytics collector (/collect). Started with
+// (/ads/dorrarenAds/requestAdAndroid.php), the analytics collector (/collect) and Facebook's profile pictures
+// (/<user id>/picture, a blank one). Started with
 // `dotnet run --project stubs/GameServer -- <port>`, it listens on 127.0.0.1 only, prints every request and keeps
 // nothing beyond what it prints.
 using System;
@@ -15,6 +16,8 @@ namespace GameServer
 	{
 		// NetThread's password
 		const string password = "ENCRYPTION_PASSWORD_PLACEHOLDER";
+		// a PNG of one white pixel
+		const string blankPicture = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC";
 
 		static void Main(string[] args)
 		{
@@ -39,6 +42,12 @@ namespace GameServer
 			if (path.EndsWith("/collect"))
 			{
 				Console.WriteLine("analytics " + string.Join(" ", r.QueryString.AllKeys.Select(k => k + "=" + r.QueryString[k])));
+				return 200;
+			}
+			if (path.EndsWith("/picture"))
+			{
+				Console.WriteLine("picture " + path);
+				reply.getStream().Write(Convert.FromBase64String(blankPicture));
 				return 200;
 			}
 			if (path.EndsWith("/requestAdAndroid.php"))
@@ -71,7 +80,9 @@ namespace GameServer
 			{
 				// the online id made from the device id, the server time, and the ad order: banners from AdMob (g)
 				// then the game's own ad server (6), interstitials from AdBuddiz (b) then the game's own ads (6)
-				reply.writeProperty("id", anid.Aggregate(1, (h, ch) => (h * 31 + ch) & 0xFFFFFF));
+				int id = anid.Aggregate(1, (h, ch) => (h * 31 + ch) & 0xFFFFFF);
+				Console.WriteLine("answer id=" + id);
+				reply.writeProperty("id", id);
 				reply.writeProperty("time", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
 				reply.writeProperty("adList", "{adOrder}g,6\n");
 				reply.writeProperty("intList", "{intOrder}b,6\n");

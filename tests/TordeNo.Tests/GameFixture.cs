@@ -1,6 +1,10 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -18,9 +22,22 @@ namespace TordeNo.Tests
 	{
 		public static readonly string home = Path.Combine(Path.GetTempPath(), "tordeno-tests-" + Guid.NewGuid().ToString("N"));
 		public Thread gameThread;
+		Process server;
+		StringBuilder serverOutput = new StringBuilder();
 
 		public GameFixture()
 		{
+			// The server stand-in on a free port of 127.0.0.1, its output kept; the game is pointed at it.
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			server = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "GameServer.dll") + " " + port) { RedirectStandardOutput = true });
+			server.OutputDataReceived += (sender, line) => { lock (serverOutput) serverOutput.AppendLine(line.Data); };
+			server.BeginOutputReadLine();
+			for (int n = 0; !serverLog().Contains("listening") && n < 1500; n++)
+				Thread.Sleep(20);
+			Environment.SetEnvironmentVariable("TORDENO_SERVER", "http://127.0.0.1:" + port + "/");
 			Environment.SetEnvironmentVariable("HOME", home);
 			Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.Combine(home, "Documents"));
 			gameThread = new Thread(() => typeof(XNAMain).Assembly.EntryPoint.Invoke(null, null));
@@ -29,6 +46,13 @@ namespace TordeNo.Tests
 			for (int n = 0; g.activity == null && n < 3000; n++)
 				Thread.Sleep(20);
 			waitFor(() => g.status == FSMStatus.FSM_MENU && g.menuManager.getCurrentMenu() != null, 120);
+		}
+
+		/// <summary>All that the server stand-in printed so far, a line for each request.</summary>
+		public string serverLog()
+		{
+			lock (serverOutput)
+				return serverOutput.ToString();
 		}
 
 		public static string saveFile(string name)
@@ -79,9 +103,11 @@ namespace TordeNo.Tests
 
 		static readonly MethodInfo addEvent = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) });
 
-		/// <summary>A finger on the screen at (x, y) of the 480x800 screen; up after the given frames.</summary>
+		/// <summary>A finger on the screen at (x, y) of the 480x800 GUI, moved to (toX, toY) if given; up after the given frames.</summary>
 		public void touch(float x, float y, int framesDown = 2, float toX = float.NaN, float toY = float.NaN)
 		{
+			float sx = onGame(() => (float)g.screenWidth / g.guiWidth), sy = onGame(() => (float)g.screenHeight / g.guiHeight);
+			x *= sx; y *= sy; toX *= sx; toY *= sy;
 			onGame(() => addEvent.Invoke(null, new object[] { 1, TouchLocationState.Pressed, new Vector2(x, y) }));
 			frames(framesDown);
 			if (!float.IsNaN(toX))
@@ -98,16 +124,24 @@ namespace TordeNo.Tests
 			frames(3);
 		}
 
+		/// <summary>A quick tap: down and up in one frame (held over slow frames past MonoGame's 1024 ms, a tap is a Hold).</summary>
 		public void tap(float x, float y)
 		{
-			touch(x, y);
+			onGame(() =>
+			{
+				Vector2 at = new Vector2(x * g.screenWidth / g.guiWidth, y * g.screenHeight / g.guiHeight);
+				addEvent.Invoke(null, new object[] { 1, TouchLocationState.Pressed, at });
+				addEvent.Invoke(null, new object[] { 1, TouchLocationState.Released, at });
+			});
+			frames(3);
 		}
 
 		public void Dispose()
 		{
-			if (gameThread.IsAlive)
+			if (!g.exitMode)
 				onGame(() => g.mainFSM.Exit());
 			gameThread.Join(TimeSpan.FromSeconds(30));
+			server.Kill();
 		}
 	}
 
