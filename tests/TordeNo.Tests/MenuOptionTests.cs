@@ -9,12 +9,6 @@ namespace TordeNo.Tests
 {
 	public partial class GameJobs
 	{
-		void menuNoAd()
-		{
-			noAd();
-			mainMenu();
-		}
-
 		[Fact]
 		public void J01_theLoadingTextFitsTheScreenAsGlyphsAdvanceByTheirOwnWidth()
 		{
@@ -24,7 +18,7 @@ namespace TordeNo.Tests
 		[Fact]
 		public void J13_trophiesScrollWithADragAndOneReachedInPlayPopsUpAndOpensTheNextOfItsChain()
 		{
-			menuNoAd();
+			mainMenu();
 			game.tap(240, 436);
 			Assert.IsType<MenuTrophies>(top());
 			FieldInfo yOffset = typeof(MenuTrophies).GetField("yOffset", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -51,7 +45,7 @@ namespace TordeNo.Tests
 		[Fact]
 		public void J14_theCowIsFreeAnOtherAnimalCosts50OrOpensTheStore()
 		{
-			menuNoAd();
+			mainMenu();
 			var (cashFree, cashSpent) = game.onGame(() => (g.cfg.cashFree, g.cfg.cashSpent));
 			game.onGame(() => { g.cfg.gotPig = false; g.cfg.cashFree += 49 - InAppHelper.getRemainingCash(); });
 			game.tap(240, 720);
@@ -77,7 +71,7 @@ namespace TordeNo.Tests
 		[Fact]
 		public void J16_optionsStepThroughTheirValuesAndAreKeptInTheSaveFile()
 		{
-			menuNoAd();
+			mainMenu();
 			game.tap(375, 720);
 			Assert.IsType<MenuOptions>(top());
 			var before = game.onGame(() => (g.cfg.soundSetting, g.cfg.musicSetting, g.cfg.controlMethod));
@@ -115,7 +109,7 @@ namespace TordeNo.Tests
 		[Fact]
 		public void J17_creditsOpenTheirLinksAndTheNinthTapOnTheUiArtistShowsTheDebugPage()
 		{
-			menuNoAd();
+			mainMenu();
 			game.tap(375, 720);
 			game.tap(240, 430);
 			Assert.IsType<MenuCredits>(top());
@@ -134,7 +128,7 @@ namespace TordeNo.Tests
 		[Fact]
 		public void J20_ourFreeGamesOpensTheMakersStorePage()
 		{
-			menuNoAd();
+			mainMenu();
 			Assert.Contains("open market://search?q=pub:", printed(() => game.tap(240, 561)));
 			Assert.IsType<MenuMain>(top());
 		}
@@ -142,7 +136,7 @@ namespace TordeNo.Tests
 		[Fact]
 		public void J21_after20MinutesOfPlayRateUsIsOfferedOnceAndYesGives5AndOpensTheMarket()
 		{
-			menuNoAd();
+			mainMenu();
 			var kept = game.onGame(() => (g.stats.minutesPlayed, g.cfg.askedToRateUs, g.cfg.ratedUs));
 			game.onGame(() => { g.stats.minutesPlayed = 20; g.cfg.askedToRateUs = false; g.cfg.ratedUs = false; g.mainFSM.initMainMenu(); });
 			noAd();

@@ -8,18 +8,10 @@ namespace TordeNo.Tests
 	// 1;1, coconuts at 4;1 8;1 1;4 8;4 4;8, a pink coconut at 1;8 and a ghost (world 2: a werewolf) at 8;8.
 	public partial class GameJobs
 	{
-		// The game's own full-screen ad takes the screen on level ends, retries and menus: NO, THANKS closes it.
-		void playNoAd()
-		{
-			game.frames(2);
-			if (game.onGame(() => g.ownAdsControl != null))
-				game.tap(240, 714);
-		}
-
 		// A level started as the level menu starts it.
 		void playStart(int world, int level)
 		{
-			playNoAd();
+			noAd();
 			game.onGame(() => { g.mainFSM.initMainMenu(false); g.interPartida.type = PartidaType.Normal; g.currentWorld = world; g.currentLevel = level; GTools.startLevelOrTipMenu(); });
 			game.frames(2);
 		}
@@ -33,7 +25,7 @@ namespace TordeNo.Tests
 		void playWaitMenu(IngameMenuStatus status)
 		{
 			game.waitFor(() => g.partida.ingameMenuStatus == status);
-			playNoAd();
+			noAd();
 		}
 
 		void playDieWithNoLivesLeft()
@@ -142,13 +134,13 @@ namespace TordeNo.Tests
 			game.onGame(() => g.backPressed = true);
 			game.frames(2);
 			game.tap(240, 348);	// RETRY: the level starts again
-			playNoAd();
+			noAd();
 			Assert.Equal((FSMStatus.FSM_PLAYING, IngameMenuStatus.None, 0, false), game.onGame(() => (g.status, g.partida.ingameMenuStatus, g.partida.eatenCoconuts, g.pauseMode)));
 
 			game.onGame(() => g.backPressed = true);
 			game.frames(2);
 			game.tap(240, 492);	// MENU: back to the main menu, keeping the unfinished level
-			playNoAd();
+			noAd();
 			Assert.IsType<MenuMain>(game.onGame(() => g.menuManager.getCurrentMenu()));
 			Assert.True(game.onGame(() => GameStorage.isTombstoneAvailable()));
 			game.onGame(() => GameStorage.eraseTombstone());
@@ -164,20 +156,20 @@ namespace TordeNo.Tests
 			playWaitMenu(IngameMenuStatus.EndLevelMenu);
 			Assert.False(game.onGame(() => g.progress.isLevelLocked(0, 9)));
 			game.tap(240, 234);	// NEXT LEVEL
-			playNoAd();
+			noAd();
 			Assert.Equal((FSMStatus.FSM_PLAYING, IngameMenuStatus.None, 0, 9), game.onGame(() => (g.status, g.partida.ingameMenuStatus, g.currentWorld, g.currentLevel)));
 
 			playEatAll();
 			playWaitMenu(IngameMenuStatus.EndLevelMenu);
 			Assert.False(game.onGame(() => g.progress.isLevelLocked(1, 0)));
 			game.tap(240, 234);	// NEXT WORLD
-			playNoAd();
+			noAd();
 			Assert.Equal((FSMStatus.FSM_PLAYING, IngameMenuStatus.None, 1, 0), game.onGame(() => (g.status, g.partida.ingameMenuStatus, g.currentWorld, g.currentLevel)));
 
 			playEatAll();
 			playWaitMenu(IngameMenuStatus.EndLevelMenu);
 			game.tap(240, 482);	// MENU: a finished level leaves nothing to resume
-			playNoAd();
+			noAd();
 			Assert.Equal(FSMStatus.FSM_MENU, game.onGame(() => g.status));
 			Assert.False(game.onGame(() => GameStorage.isTombstoneAvailable()));
 			game.onGame(() => g.progress.beatenLevels = beaten);
@@ -205,7 +197,7 @@ namespace TordeNo.Tests
 		[Fact]
 		public void J09_arcadeStartPlaysRandomLevelsOfWorld2OnAndChoosesANewOneAfterEachClearedLevel()
 		{
-			playNoAd();
+			noAd();
 			game.onGame(() => g.mainFSM.initMainMenu(false));
 			game.tap(240, 309);	// ARCADE
 			game.tap(300, 694);	// START
@@ -222,7 +214,7 @@ namespace TordeNo.Tests
 		[Fact]
 		public void J09_arcadePointsGiveAnExtraLifeAt2000_4000_8000_16000_32000AndThenEvery16000()
 		{
-			playNoAd();
+			noAd();
 			game.onGame(() => { g.mainFSM.initMainMenu(false); g.game.initializeArcadeGame(); g.game.chooseNewLevel(); g.game.loadLevel(); g.mainFSM.initPlay(); });
 			game.onGame(() => g.interPartida.score = 9000);
 			game.waitFor(() => g.interPartida.nextLife == 16000);
@@ -237,7 +229,7 @@ namespace TordeNo.Tests
 		public void J10_arcadeGameOverShowsTheRecordAndContinuesFor2AnkhsOrGoesBackToTheArcadeMenu()
 		{
 			(int best, int spent) = game.onGame(() => (g.progress.bestArcadeScore, g.cfg.cashSpent));
-			playNoAd();
+			noAd();
 			game.onGame(() => { g.progress.bestArcadeScore = 0; g.mainFSM.initMainMenu(false); g.game.initializeArcadeGame(); g.game.chooseNewLevel(); g.game.loadLevel(); g.mainFSM.initPlay(); });
 			game.onGame(() => { g.interPartida.score = 30; g.cfg.cashSpent += InAppHelper.getRemainingCash() - 2; });
 			playDieWithNoLivesLeft();
@@ -258,7 +250,7 @@ namespace TordeNo.Tests
 		public void J10_theSecondArcadeContinueCosts4AnkhsSo3AnkhsOpenTheStore()
 		{
 			int spent = game.onGame(() => g.cfg.cashSpent);
-			playNoAd();
+			noAd();
 			game.onGame(() => { g.mainFSM.initMainMenu(false); g.game.initializeArcadeGame(); g.game.chooseNewLevel(); g.game.loadLevel(); g.mainFSM.initPlay(); });
 			game.onGame(() => { g.interPartida.nContinues = 1; g.cfg.cashSpent += InAppHelper.getRemainingCash() - 3; });
 			playDieWithNoLivesLeft();

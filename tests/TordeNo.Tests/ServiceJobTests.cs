@@ -44,9 +44,10 @@ namespace TordeNo.Tests
 			return w.ToString();
 		}
 
-		/// <summary>The player's NO, THANKS on the game's own interstitial, if one shows.</summary>
+		/// <summary>The player's NO, THANKS on the game's own interstitial (shown on level ends, retries and menus), if one shows.</summary>
 		void noAd()
 		{
+			game.frames(2);
 			if (game.onGame(() => g.ownAdsControl != null))
 				game.tap(240, 716);
 		}
