@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Text;
 using System.Threading;
 
@@ -86,10 +87,7 @@ namespace Snippets
 
 		public static string removeExtension(this string fn)
 		{
-			int dot = fn.LastIndexOf('.');
-			if (dot > fn.LastIndexOfAny(new char[] { '/', '\\' }))
-				return fn.Substring(0, dot);
-			return fn;
+			return Path.ChangeExtension(fn, null);
 		}
 
 		/// Silences the unused-variable warning for a caught exception.

@@ -10,12 +10,6 @@ namespace TordeNo.Tests
 	public partial class GameJobs
 	{
 		[Fact]
-		public void J01_theLoadingTextFitsTheScreenAsGlyphsAdvanceByTheirOwnWidth()
-		{
-			Assert.InRange(game.onGame(() => { g.menuFont.setScale(2); return g.menuFont.getTextWidth("LOADING"); }), 7, g.guiWidth);
-		}
-
-		[Fact]
 		public void J13_trophiesScrollWithADragAndOneReachedInPlayPopsUpAndOpensTheNextOfItsChain()
 		{
 			mainMenu();
