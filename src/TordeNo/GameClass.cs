@@ -49,10 +49,7 @@ namespace TordeNo {
 		public int arcadeLevelsAvailable() {
 			int nCompletedLevels = g.interPartida.levelsPlayed.Count();
 			List<int> selList = getSelectableLevelList(getArcadeMaxSelectableWorld(nCompletedLevels));
-			// The remaining list already excludes played levels, yet the played count is
-			// subtracted again, so this can go to zero or below while unplayed levels are still
-			// listed.
-			return selList.Count() - nCompletedLevels;
+			return selList.Count();
 		}
 
 

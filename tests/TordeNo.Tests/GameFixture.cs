@@ -22,6 +22,7 @@ namespace TordeNo.Tests
 	{
 		public static readonly string home = Path.Combine(Path.GetTempPath(), "tordeno-tests-" + Guid.NewGuid().ToString("N"));
 		public Thread gameThread;
+		GameClock clock;
 		Process server;
 		StringBuilder serverOutput = new StringBuilder();
 
@@ -46,6 +47,7 @@ namespace TordeNo.Tests
 			for (int n = 0; g.activity == null && n < 3000; n++)
 				Thread.Sleep(20);
 			waitFor(() => g.status == FSMStatus.FSM_MENU && g.menuManager.getCurrentMenu() != null, 120);
+			onGame(() => XNAMain.instance.Components.Add(clock = new GameClock(XNAMain.instance)));
 		}
 
 		/// <summary>All that the server stand-in printed so far, a line for each request.</summary>
@@ -91,12 +93,15 @@ namespace TordeNo.Tests
 			waitFor(() => g.nFrames >= end);
 		}
 
+		/// <summary>Waits for the condition; it times out once the given seconds have gone by both on the clock and in the
+		/// game's own time, which runs slower than the clock on a machine too slow for its frames.</summary>
 		public void waitFor(Func<bool> condition, int seconds = 30)
 		{
 			DateTime end = DateTime.Now.AddSeconds(seconds);
+			double gameEnd = clock == null ? 0 : onGame(() => clock.seconds) + seconds;
 			while (!onGame(condition))
 			{
-				Assert.True(DateTime.Now < end, "timed out");
+				Assert.True(DateTime.Now < end || (clock != null && onGame(() => clock.seconds) < gameEnd), "timed out");
 				Thread.Sleep(20);
 			}
 		}
@@ -143,6 +148,14 @@ namespace TordeNo.Tests
 			gameThread.Join(TimeSpan.FromSeconds(30));
 			server.Kill();
 		}
+	}
+
+	/// <summary>The game's time as its timers count it: each frame's step clamped to 50 ms, as XNAMain clamps it.</summary>
+	class GameClock : GameComponent
+	{
+		public double seconds;
+		public GameClock(Game game) : base(game) {}
+		public override void Update(GameTime t) { seconds += Math.Min(t.ElapsedGameTime.TotalSeconds, 0.05); }
 	}
 
 	[CollectionDefinition("game")]

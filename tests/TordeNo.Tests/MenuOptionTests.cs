@@ -30,7 +30,7 @@ namespace TordeNo.Tests
 			Assert.Equal(shown + 1, game.onGame(() => popups.Count));
 			game.onGame(() => TrophyManager.updateEatCoconutProgress(false));
 			Assert.Equal(shown + 1, game.onGame(() => popups.Count));
-			game.waitFor(() => popups.Count == 0);
+			game.waitFor(() => popups.Count == 0, 7 * (shown + 1) + 30);	// each queued popup stays 7 s: 1 in, 5 shown, 1 out
 			Assert.Equal(listed + 1, game.onGame(() => TrophyManager.getAvailableTrophyList().Count));
 			game.onGame(() => { g.progress.eatenCoconuts = eaten; g.progress.trophyProgress = progress; });
 			mainMenu();

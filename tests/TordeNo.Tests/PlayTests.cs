@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using TordeNo.Menu;
 using Xunit;
@@ -195,7 +197,7 @@ namespace TordeNo.Tests
 		}
 
 		[Fact]
-		public void J09_arcadeStartPlaysRandomLevelsOfWorld2OnAndChoosesANewOneAfterEachClearedLevel()
+		public void J09_arcadeStartPlaysRandomLevelsOfWorld2OnAndChoosesANewOneAfterEachClearedLevelUntilAll50ArePlayed()
 		{
 			noAd();
 			game.onGame(() => g.mainFSM.initMainMenu(false));
@@ -208,7 +210,20 @@ namespace TordeNo.Tests
 			game.waitFor(() => g.interPartida.levelsPlayed.Count == 2 && g.status == FSMStatus.FSM_PLAYING && !g.partida.endLevel);
 			Assert.Equal((25, 0, true), game.onGame(() => (g.interPartida.score, g.partida.eatenCoconuts, g.interPartida.levelsPlayed[1] == 10 + g.currentLevel)));
 			Assert.NotEqual(game.onGame(() => g.interPartida.levelsPlayed[0]), game.onGame(() => g.interPartida.levelsPlayed[1]));
-			game.onGame(() => g.mainFSM.initMainMenu(false));
+
+			// with 25 of the 50 levels played the run goes on to an unplayed one; with all 50 played it is over
+			int best = game.onGame(() => g.progress.bestArcadeScore);
+			int[] codes = Enumerable.Range(10, 50).ToArray();
+			int[] played = game.onGame(() => codes.OrderBy(c => c != 10 * g.currentWorld + g.currentLevel).Take(25).ToArray());
+			game.onGame(() => { g.dontMoveEnemies = true; g.interPartida.levelsPlayed = new List<int>(played); });	// no dragon lays a coin meanwhile
+			playEatAll();
+			game.waitFor(() => g.interPartida.levelsPlayed.Count == 26 && g.status == FSMStatus.FSM_PLAYING && !g.partida.endLevel);
+			Assert.DoesNotContain(game.onGame(() => 10 * g.currentWorld + g.currentLevel), played);
+			game.onGame(() => g.interPartida.levelsPlayed = new List<int>(codes));
+			playEatAll();
+			playWaitMenu(IngameMenuStatus.EndGameArcadeMenu);
+			Assert.Empty(tapAreas().Intersect(new[] { "continueArcade", "buyMore" }));		// BEATED ALL LEVELS! in their place
+			game.onGame(() => { g.dontMoveEnemies = false; GameStorage.eraseTombstone(); g.progress.bestArcadeScore = best; g.mainFSM.initMainMenu(false); });
 		}
 
 		[Fact]
