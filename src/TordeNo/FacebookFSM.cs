@@ -224,9 +224,10 @@ namespace TordeNo
 				return;
 			foreach (var tex in friendList)
 			{
-				// Clearing streamRequested allows a new download; loadingImageFromStream is not
-				// reset here.
+				// Clearing streamRequested and loadingImageFromStream allows a new download and
+				// its upload.
 				tex.streamRequested = false;
+				tex.loadingImageFromStream = false;
 				tex.imageStream = null;
 				tex.tex = null;
 			}
@@ -256,10 +257,15 @@ namespace TordeNo
 			user.streamRequested = true;			
 
 			string url = Snippets.GoogleTracker.serverAddress(facebookWrapper.getImageURL(user.id, "square", false));
-			HttpClient client = new HttpClient();
-			var imageStreamReader = await client.GetByteArrayAsync(url);			
-			byte[] imageData = imageStreamReader;
-			user.imageStream = new MemoryStream(imageData);
+			using HttpClient client = new HttpClient();
+			// A failed download leaves no stream; streamRequested stays set, so it is not retried.
+			try
+			{
+				var imageStreamReader = await client.GetByteArrayAsync(url);			
+				byte[] imageData = imageStreamReader;
+				user.imageStream = new MemoryStream(imageData);
+			}
+			catch { }
 		}
 
 		// Paso 2. Cargador da la imágen a la GPU

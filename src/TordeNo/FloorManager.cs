@@ -41,14 +41,14 @@ namespace TordeNo
 
 		public static float getHeightAt(float x, float y)
 		{
-			// Outside [0, 64) the return is −1, which callers cannot tell apart from a real height
+			// Outside [0, 64] the return is −1, which callers cannot tell apart from a real height
 			// of −1.
-			if (x < 0f || x >= 64f) return -1f;
-			if (y < 0f || y >= 64f) return -1f;
+			if (x < 0f || x > 64f) return -1f;
+			if (y < 0f || y > 64f) return -1f;
 
 			int ix, iy;
-			ix = (int)x;
-			iy = (int)y;
+			ix = Math.Min((int)x, 63);
+			iy = Math.Min((int)y, 63);
 			float factx = x - ix;
 			float facty = y - iy;
 

@@ -289,7 +289,7 @@ namespace TordeNo {
 						g.mainFSM.initPlay();
 					} else if( arcadeLevelsAvailable() > 0 ) {
 						FadeoutManager.startEndFadeout();
-					} else {
+					} else if( g.partida.ingameMenuStatus != IngameMenuStatus.EndGameArcadeMenu ) {
 						processEndArcadeGame();
 						// With no levels left the run ends by forcing death with zero lives, which
 						// takes the game-over path on later frames.

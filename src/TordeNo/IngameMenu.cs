@@ -47,6 +47,7 @@ namespace TordeNo
 					Sound.playSfx(Sound.accept);
 					g.mainFSM.initMainMenu(true);
 					g.menuManager.addMenu(new MenuArcade());
+					recordShared = false;
 					if (g.partida.endLevel == false) {
 						GameStorage.saveTombstone();
 					}

@@ -32,7 +32,7 @@ namespace TordeNo
         /// precalculateSubobjectLists after objects load.
         /// </summary>
         [XmlIgnoreAttribute]
-        public IBlocker[] blockingObjectList = new IBlocker[32];
+        public IBlocker[] blockingObjectList = new IBlocker[MaxObjects + 1];
 
         private const int MaxEnemies = 256;
         private const int MaxObjects = 1024;
@@ -160,8 +160,8 @@ namespace TordeNo
 
         /// <summary>
         /// Stops at the first null object, which relies on objectList being packed from the front.
-        /// It always writes a null after the last blocker as the end marker, so 32 slots hold at
-        /// most 31 blockers before the index runs out of range.
+        /// It always writes a null after the last blocker as the end marker, so the list has one
+        /// slot more than objectList.
         /// </summary>
         private void precalculateSubobjectLists()
         { //fills blockingObjectList with the blocking objects of objectList
@@ -260,7 +260,7 @@ namespace TordeNo
             // Each height value is a 4-byte float copied straight from the raw bytes, so 64 bytes
             // give 16 floats. Any trailing bytes that do not make a full float are dropped.
             float[] heightArray = new float[heightArrayInBytes.Length / 4];
-            Buffer.BlockCopy(heightArrayInBytes, 0, heightArray, 0, heightArrayInBytes.Length);            
+            Buffer.BlockCopy(heightArrayInBytes, 0, heightArray, 0, heightArray.Length * 4);            
             FloorManager.setHeightArray(heightArray);
 
             var cameraTrees = root.findAll("camera");
@@ -310,6 +310,8 @@ namespace TordeNo
         private bool loadFromObjectList(KMLTree objectListTree)
         {
             clearObjectList();
+            Array.Clear(enemyList, 0, enemyList.Length);
+            cameraList.Clear();
 
             System.Collections.Generic.List<KMLTree> objectsTrees;
             int type;

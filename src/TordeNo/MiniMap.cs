@@ -156,9 +156,7 @@ namespace TordeNo
 
                 if (obj is GenericPowerup)
                 {
-                    // The red square is 0.6 wide but offset by only 0.15, so it is not centred on
-                    // the object.
-                    drawRect(obj.position.getVector2() - new Vector2(0.15f, 0.15f), 0.6f * Vector2.One, Color.Red);
+                    drawRect(obj.position.getVector2() - new Vector2(0.3f, 0.3f), 0.6f * Vector2.One, Color.Red);
                 }
 
                 #endregion

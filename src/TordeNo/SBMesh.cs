@@ -198,6 +198,8 @@ namespace TordeNo
 		/// </summary>
 		public int collapseToHwBuffers(GraphicsDevice gd)
 		{
+			if(accumulatedData == null)
+				return 0;
 			byte[] accBytes = new byte[accumulatedData.Length * 4];
 			Buffer.BlockCopy(accumulatedData, 0, accBytes, 0, accBytes.Length);
 			
@@ -215,6 +217,8 @@ namespace TordeNo
 		public int render()
 		{
 			int numfaces = 0;
+			if(vertexBuffer == null)
+				return numfaces;
 			
 			// Assumes the effect is a BasicEffect. Geometry is already in world space, so World is
 			// the identity.

@@ -37,6 +37,7 @@ namespace TordeNo
 			g.ingameFont.setScale(1 + scoreScaleTime * 2);
 			g.ingameFont.print(g.guiSpriteBatch, x, y - rise, str_sc2,
 				PrintFlags.AnchorRight | PrintFlags.FixedFont | PrintFlags.AnchorMiddle);
+			g.ingameFont.setScale(1);
 
 			scoreScaleTime -= g.tordeNoTime.secondsThisFrame;
 			if (scoreScaleTime < 0)

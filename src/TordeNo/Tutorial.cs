@@ -77,7 +77,7 @@ namespace TordeNo
                 status = 2;
             }
 
-            g.defaultFont.setScale(0.7f, 0.7f);
+            g.ingameFont.setScale(0.7f, 0.7f);
 
             Vector2 v;
 
@@ -114,7 +114,7 @@ namespace TordeNo
                 v = g.game.gameToScreen(new Vector2(602, 250 + 85), true);
                 drawArrow(v, 0.5f);
 
-                g.defaultFont.setScale(0.5f, 0.5f);
+                g.ingameFont.setScale(0.5f, 0.5f);
 
                 v = g.game.gameToScreen(new Vector2(602, 250 + 75), true);
                 g.ingameFont.print(g.gameSpriteBatch, (int)v.X, (int)v.Y, "DUCK EXIT", PrintFlags.Scale);
@@ -264,7 +264,7 @@ namespace TordeNo
                     status = 3;
             }
 
-            g.defaultFont.setScale(0.7f, 0.7f);
+            g.ingameFont.setScale(0.7f, 0.7f);
 
             Vector2 v;
 

@@ -43,6 +43,8 @@ namespace TordeNo.Tests
 			playStart(0, 8);
 			int score = game.onGame(() => g.interPartida.score);	// normal mode keeps the score from level to level
 			Assert.Equal(5, game.onGame(() => g.level.nCoconuts));
+			// the floor's far edges, at 64, lie at their stored heights
+			Assert.Equal(game.onGame(() => (FloorManager.height[64 + 10 * 65], FloorManager.height[64 * 66])), game.onGame(() => (FloorManager.getHeightAt(64, 10), FloorManager.getHeightAt(64, 64))));
 			// down the left wall over a coconut (+5) to the pink coconut (+25), which scares the ghost; then right, up, left
 			foreach ((float fromX, float fromY, float toX, float toY, int x, int z) in new[] { (240f, 300f, 240f, 500f, 1, 8), (140f, 400f, 340f, 400f, 8, 8), (240f, 500f, 240f, 300f, 8, 1), (340f, 400f, 140f, 400f, 1, 1) })
 			{

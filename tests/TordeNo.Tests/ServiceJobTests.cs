@@ -82,6 +82,8 @@ namespace TordeNo.Tests
 			game.frames(3);
 			Assert.Equal((true, cash + 50), game.onGame(() => (g.cfg.noAdvertsPurchased, InAppHelper.getRemainingCash())));
 			Assert.Equal(new[] { "cash50.1" }.Concat(rows.Skip(2)), tapAreas().Where(id => id.Contains('.')));
+			game.touch(240, 500, 2, 240, 300);		// a drag up scrolls the list
+			Assert.True(game.onGame(() => (float)typeof(Menu.MenuPurchase).GetField("yOffset", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(top())) < 0);
 			mainMenu();
 			game.onGame(() => { lastAdTime.SetValue(g.intAdManager, -99999999); g.mainFSM.initMainMenu(true); });
 			game.frames(3);
@@ -105,6 +107,10 @@ namespace TordeNo.Tests
 			game.waitFor(() => g.facebook.getFriendList() != null);
 			Assert.Equal((true, "1", cash + 5), game.onGame(() => (g.facebook.isAuthenticated(), g.cfg.facebookId, InAppHelper.getRemainingCash())));
 			Assert.Equal(new[] { "1" }, game.onGame(() => g.facebook.getFriendList().Select(f => f.id).ToArray()));
+			var friend = game.onGame(() => g.facebook.getFriendList()[0]);	// the photo, as the menus draw it, and again after reloadTextures
+			game.waitFor(() => g.facebook.getTexture(friend) != null);
+			game.onGame(() => g.facebook.reloadTextures());
+			game.waitFor(() => g.facebook.getTexture(friend) != null);
 			Assert.DoesNotContain("loginFacebook", tapAreas());
 			game.waitFor(() => game.serverLog().Contains("ec=facebook ea=login"));
 

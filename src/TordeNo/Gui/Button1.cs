@@ -29,6 +29,7 @@ namespace TordeNo.Gui
 			x -= width/2;
 
 			RectangleDrawer.draw(g.spriteBatch, new Rectangle(x, y, width, 32), Color.White);
+			MenuGenerator.addRectangle(new Rectangle(x, y, width, 32), menuID);
 
 			font.setDefaultColor(Color.Yellow);
 			

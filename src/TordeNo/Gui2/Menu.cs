@@ -118,14 +118,18 @@ namespace TordeNo.Gui2
 		}
 				
 		/// <summary>
-		/// The last pushed container gives the current origin; an empty rectangle (0,0) is returned
-		/// when there is none.
+		/// The last pushed container that no pop marker closes gives the current origin; an empty
+		/// rectangle (0,0) is returned when there is none.
 		/// </summary>
 		public static Rectangle getCurrentContainerRect()
 		{
+			int pops = 0;
 			for (int i = currentMenu.itemList.Count() - 1; i >= 0; --i)
 				if ((currentMenu.itemList[i] is Container))
-					return (currentMenu.itemList[i] as Container).rect;
+					if ((currentMenu.itemList[i] as Container).rect.Width == -1)
+						pops++;
+					else if (pops-- == 0)
+						return (currentMenu.itemList[i] as Container).rect;
 
 			return new Rectangle();
 		}
@@ -149,8 +153,8 @@ namespace TordeNo.Gui2
 
 		public static void popContainer()
 		{
-			// Popping pushes a new container offset by (-1,-1) from the current one, rather than
-			// removing one.
+			// Popping pushes a marker container, width -1, that closes the current one, so the
+			// parent's origin applies again.
 			pushContainer(new Rectangle(-1, -1, -1, -1));
 		}
 

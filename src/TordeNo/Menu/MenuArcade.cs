@@ -303,9 +303,12 @@ namespace TordeNo.Menu
 						renderFriendList(friendList, dh);
 					}
 				}
+				else
+					renderLoadingFriends();
 				// Restarts the normal gui batch, without scissoring, for anything drawn
 				// afterwards.
 				g.guiSpriteBatch.End();
+				rs.Dispose();
 				GTools.beginGuiSpriteBatch(SpriteSortMode.Deferred, null, null, null, null);
 			}
 		}

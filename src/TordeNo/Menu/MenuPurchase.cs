@@ -37,10 +37,9 @@ namespace TordeNo.Menu
 
             foreach (GestureSample sample in GestureManager.gestureList)
             {
-                if (sample.GestureType == GestureType.HorizontalDrag)
+                if (sample.GestureType == GestureType.FreeDrag)
                 {
-                    // Only horizontal-drag gestures are read, and their vertical delta scrolls the
-                    // list.
+                    // Free-drag gestures are read, and their vertical delta scrolls the list.
                     yOffset += sample.Delta.Y;
                 }
             }
@@ -163,6 +162,7 @@ namespace TordeNo.Menu
 
 
                 g.guiSpriteBatch.End();
+                rState.Dispose();
                 // Restarts the normal GUI batch without scissor, so the arrows and later drawing
                 // are not clipped.
                 TordeNo.GTools.beginGuiSpriteBatch();

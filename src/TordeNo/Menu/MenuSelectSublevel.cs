@@ -108,7 +108,7 @@ namespace TordeNo.Menu {
 		void renderFacebookFaces(int x, int y, int sublevel) {
 			int w = 52;
 
-			int lev = sublevel + (g.currentWorld-1)*8;
+			int lev = sublevel + g.currentWorld*8;
 			// Shows at most three faces per level.
 			var friendList = getFriendsAtLevel (lev, 3);
 			if (friendList == null) return;

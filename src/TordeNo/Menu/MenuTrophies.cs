@@ -130,11 +130,12 @@ namespace TordeNo.Menu {
 			// The batch is restarted without the scissor so the swipe hints can be drawn outside
 			// the clipped band.
 			g.guiSpriteBatch.End();
+			rs.Dispose();
 			GTools.beginGuiSpriteBatch(SpriteSortMode.Deferred,null,null,null,null);
 
 			// Each hint appears only while the list can still scroll in that direction.
 			if(yOffset!=0)g.guiSpriteBatch.Draw(CyraTia.tex,new Vector2(g.guiWidth/2-CyraTia.swipeUp.Width/2,67),CyraTia.swipeUp,Color.White);
-			if(yOffset!=-max)g.guiSpriteBatch.Draw(CyraTia.tex,new Vector2(g.guiWidth/2-CyraTia.swipeUp.Width/2,627),CyraTia.swipeDown,Color.White);
+			if(yOffset>-max)g.guiSpriteBatch.Draw(CyraTia.tex,new Vector2(g.guiWidth/2-CyraTia.swipeUp.Width/2,627),CyraTia.swipeDown,Color.White);
 		}
 		public override void Draw(TordeNoTime gt) {
 			MenuMain.drawBackground(false);

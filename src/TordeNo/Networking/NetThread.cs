@@ -202,6 +202,7 @@ namespace TordeNo.Networking
 					int dif = tFinal-tIni;
 					if (dif > 30000)
 					{
+						httpRequest.Abort();
 						WebResponse abort = httpRequest.EndGetResponse(result);
 						try
 						{
@@ -226,7 +227,9 @@ namespace TordeNo.Networking
 	                {
 	                    const int MAX_SIZE = 65536;
 	                    byte[] buff = new byte[MAX_SIZE];
-	                    int nBytes = receiveStream.Read(buff, 0, MAX_SIZE);
+	                    int nBytes = 0, nRead;
+	                    while ((nRead = receiveStream.Read(buff, nBytes, MAX_SIZE - nBytes)) > 0)
+	                        nBytes += nRead;
 
 	                    data = new byte[nBytes];
 	                    Array.Copy(buff, 0, data, 0, nBytes);
@@ -288,9 +291,9 @@ namespace TordeNo.Networking
 
             try
             {
-                WebResponse wr = httpRequest.EndGetResponse(result);
+                using WebResponse wr = httpRequest.EndGetResponse(result);
 
-                Stream receiveStream = wr.GetResponseStream();
+                using Stream receiveStream = wr.GetResponseStream();
                 MemoryStream ms = new MemoryStream();
                 byte[] buff = new byte[MAX_SIZE];
 

@@ -224,11 +224,11 @@ namespace TordeNo.Networking
                             }
                         }
                     }
-                    // SET_NAME falls through to return false even though it showed a message.
-                    break;
+                    return true;
                 case "HELLO":
                     {
-                        processHello(msg.response);
+                        if (msg.response != null)
+                            processHello(msg.response);
                     }return true;
                 default:
                     break;
