@@ -191,12 +191,12 @@ namespace Snippets
 			{
 				if (!loopAnimation) { return false; }
 				
-				// After a loop wraps, the current time and any event time before the end are moved
+				// After a loop wraps, the current time and any event time up to it are moved
 				// forward one period, so the check works on a continuous timeline. Example: start
 				// 0, end 2, prev 1.8, current 0.1 becomes 2.1, so an event at 0.05 counts as 2.05.
 				float prevTimeRel = previousTime;
 				float currentTimeRel = currentTime + (anim.endTime - anim.startTime);
-				if (time < anim.endTime)
+				if (time <= currentTime)
 					time += (anim.endTime - anim.startTime);
 
 				if (prevTimeRel < time && currentTimeRel >= time)
