@@ -211,7 +211,7 @@ namespace Snippets
                     this.recvDone.WaitOne();
 
                     //event was set, check to see if we should continue
-                    if (ms.Length == oldLength)
+                    if (ms.Length == oldLength && !this.errorReceiving)
                     {
                         //nothing was added to the stream?! break out!
                         break;
@@ -220,6 +220,7 @@ namespace Snippets
                     if (this.errorReceiving)
                     {
                         //if we had errors receiving, break
+                        socket.Close();
                         this.requestDone.Set();
                         return;
                     }
@@ -231,9 +232,9 @@ namespace Snippets
                         this.processSearchHeaders(ref ms, out headersRemoved, out contentLength, out requestHeaders);
 
                     }
-                    //if we have removed the header AND seen enough content, break out of this loop!
+                    //if we have removed the header AND seen enough content (or, with no length given, the end), break out of this loop!
                 }
-                while (!headersRemoved || ms.Length < contentLength);
+                while (!headersRemoved || contentLength == -1 || ms.Length < contentLength);
 
 
                 //hand over our captured data
@@ -249,6 +250,7 @@ namespace Snippets
             }
             catch (Exception ex)
             {
+                socket.Close();
                 if (this.asyncCallback != null)
                 {
                     this.asyncCallback(null, ex);
@@ -410,7 +412,11 @@ namespace Snippets
             {
 
 
-                byte[] ba = GET(temp.url, temp.callbackFunc);
+                byte[] ba;
+                lock (this.requestDone)
+                {
+                    ba = GET(temp.url, temp.callbackFunc);
+                }
                 if (ba != null && temp.callbackFunc != null)
                 {
                     temp.callbackFunc(ba, null);
