@@ -217,6 +217,7 @@ namespace Snippets
       {
         TordeNo.Networking.NetSend.debugLog(-1, "receive URL data error: " + CrashReportHelper.getStackTrace(ex),
                           "DEBUG_LOG");
+        OnAdError(this, new EventArgs());
       }
     }
 
@@ -262,12 +263,13 @@ namespace Snippets
       }
 
       DorrarenTTPClient client = new DorrarenTTPClient();
-      client.GETAsync(imgUrl, new Action<byte[], Exception>(imageReceiveCallback2));
+      string fileName = cacheFileName;
+      client.GETAsync(imgUrl, (data, ex) => imageReceiveCallback2(data, ex, fileName));
 
       AdUrl = linkUrl;
     }
 
-    private void imageReceiveCallback2(byte[] data, Exception e)
+    private void imageReceiveCallback2(byte[] data, Exception e, string fileName)
     {
       if ((data == null) || (data.Length == 0))
       {
@@ -280,7 +282,7 @@ namespace Snippets
         OnAdServed(null, new EventArgs());
         // Cache data....
         System.IO.MemoryStream stream = new System.IO.MemoryStream(data);
-        FileIO.writeLocalFile(cacheFileName, stream);
+        FileIO.writeLocalFile(fileName, stream);
       }
       catch (System.Exception ex)
       {
