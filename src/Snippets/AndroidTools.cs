@@ -213,9 +213,7 @@ namespace Snippets
 			bmp.CopyPixelsFromBuffer(buf);
 			MemoryStream ms = new MemoryStream();
 			bmp.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 50, ms);
-			// GetBuffer returns the whole backing array, which can be longer than the JPEG
-			// written.
-			var bytes = ms.GetBuffer();
+			var bytes = ms.ToArray();
 			bmp.Recycle();
 			bmp.Dispose();
 			bmp = null;

@@ -177,6 +177,9 @@ namespace Snippets {
 							seq.frame.Add(fd);
 							break;
 						}
+					default:
+						reader.skip();
+						break;
 				} //switch
 			} //while
 

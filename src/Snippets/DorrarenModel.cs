@@ -122,7 +122,7 @@ namespace Snippets
 
         public DorrarenAnimation getAnimationByIndex(int index)
         {
-            if (index < 0 || index >= animationList.Length)
+            if (animationList == null || index < 0 || index >= animationList.Length)
             {
                 return null;
             }
