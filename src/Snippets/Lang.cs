@@ -228,7 +228,7 @@ namespace Snippets
 
             foreach (string key in translation.Keys)
             {
-                writeToMS(ms, string.Format("\t<string name=\"{0}\">{1}</string>\n", key, translation[key]));
+                writeToMS(ms, string.Format("\t<string name=\"{0}\">{1}</string>\n", System.Security.SecurityElement.Escape(key), System.Security.SecurityElement.Escape(translation[key])));
             }
 
             writeToMS(ms, "</resources>\n");

@@ -56,6 +56,8 @@ namespace Snippets
                 remoteEndPoint = new IPEndPoint(Address, port);
                 localEndPoint = new IPEndPoint(IPAddress.Any, port);
 
+                if (_clientWriter != null) _clientWriter.Close();
+                if (_clientReader != null) _clientReader.Close();
                 // The writer needs no bind; the reader below owns the local port.
                 _clientWriter = new UdpClient();
                 _clientWriter.JoinMulticastGroup(Address);

@@ -26,8 +26,8 @@ namespace Snippets
 
         public static int getOSMajorVersion()
         {
-            // Reads only the first character of the release string, so "10" gives 1.
-            return cpp.atoi(Android.OS.Build.VERSION.Release.Substring(0, 1));
+            // Reads the leading number of the release string, so "10.1" gives 10.
+            return cpp.atoi(Android.OS.Build.VERSION.Release);
         }
         public static string getOSVersion()
         {

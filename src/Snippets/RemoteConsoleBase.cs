@@ -103,6 +103,9 @@ namespace Snippets
             if (mainSocket.ReceiveAsync(socketEventArg))
                 readDone.WaitOne();
 
+            if (socketEventArg.SocketError != SocketError.Success || socketEventArg.BytesTransferred < 4)
+                throw new EndOfStreamException();
+
             int sz = BitConverter.ToInt32(header, 0);
             if (sz < 0)
                 throw new InvalidDataException();
