@@ -22,16 +22,15 @@ namespace Snippets
 			// F == (ks * n + kt * ray.Direction) 
 			// F == dP + dt * ray.Direction
 
-			Plane pl = new Plane(-n, point.Length());
+			Plane pl = new Plane(-n, Vector3.Dot(n, point));
 
 			float? distAlongRay = ray.Intersects(pl);
 
 			if (!distAlongRay.HasValue)
 				return null;
 
-			// n is the normalized direction, so distAlongRay is treated as a length in world
-			// units.
-			Vector3 intersectionPoint = ray.Position + n * ((float)distAlongRay);
+			// distAlongRay is measured in lengths of ray.Direction, so it scales that vector, not n.
+			Vector3 intersectionPoint = ray.Position + ray.Direction * ((float)distAlongRay);
 
 			Vector3 diff = point - intersectionPoint;
 

@@ -153,6 +153,7 @@ namespace Snippets
       x2 = x2 - posX;
       y1 = y1 - posY;
       y2 = y2 - posY;
+      oldY = oldY - posY;
 
       // convert to tile space
       x1 = x1 >> 11;
