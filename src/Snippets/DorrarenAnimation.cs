@@ -27,13 +27,12 @@ namespace Snippets
 		/// </summary>
 		static DorrarenKeyframe[] bytesToKeyframeArray(byte[] data)
 		{
-			if (data.Length % 11 != 0)
+			if (data.Length % (11 * 4) != 0)
 			{
 				throw new Exception("Keyframe data error%");
 			}
 
-			// The frame count is integer division by 44, so any trailing bytes that do not fill a
-			// whole keyframe are dropped.
+			// The length is a whole number of 44-byte keyframes, checked above.
 			int frames = data.Length / (11 * 4);
 			float[] fdata = new float[data.Length / 4];
 			// BlockCopy reinterprets the bytes in the platform's byte order.

@@ -138,7 +138,7 @@ namespace Snippets
 			
 			protected override void showMessageOnDebug(string msg)
 			{
-				Toast.MakeText(g.activity, msg, ToastLength.Long);
+				Toast.MakeText(g.activity, msg, ToastLength.Long).Show();
 			}
 			
 			/// <summary>

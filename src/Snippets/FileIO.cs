@@ -47,7 +47,8 @@ namespace Snippets
 				return null;
 
 			MemoryStream ms = new MemoryStream();
-			s.CopyTo(ms);
+			using (s)
+				s.CopyTo(ms);
 
 			// The copy is rebuilt from its array so the returned stream starts at position 0.
 			ms = new MemoryStream(ms.ToArray());

@@ -41,7 +41,7 @@ namespace Snippets
 
 		/// <summary>
 		/// Input that is already gzip is returned as is; on failure the original stream comes back
-		/// uncompressed.
+		/// uncompressed, or with throwOnError set an exception is thrown.
 		/// </summary>
 		public static MemoryStream getCompressedStream(MemoryStream ms, bool throwOnError = false)
 		{
@@ -59,6 +59,8 @@ namespace Snippets
 			}
 			catch
 			{
+				if (throwOnError)
+					throw new Exception("Wrong compression");
 				return ms;
 			}
 		}
@@ -79,9 +81,9 @@ namespace Snippets
 			try
 			{
 				ms.Seek(0, SeekOrigin.Begin);
-				// Disposing the GZipStream also disposes ms, so when decompression fails the
-				// returned original stream is already closed.
-				using (GZipStream stream = new GZipStream(ms, CompressionMode.Decompress))
+				// The GZipStream leaves ms open, so when decompression fails the original stream
+				// can be returned.
+				using (GZipStream stream = new GZipStream(ms, CompressionMode.Decompress, true))
 					stream.CopyTo(msUncompressed);
 
 				return new MemoryStream(msUncompressed.ToArray());

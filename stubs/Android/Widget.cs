@@ -50,6 +50,10 @@ namespace Android.Widget
 		{
 			return new Toast();
 		}
+
+		public void Show()
+		{
+		}
 	}
 
 	public enum ToastLength

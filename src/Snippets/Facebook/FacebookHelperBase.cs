@@ -125,6 +125,9 @@ namespace Snippets.Facebook
 						}
 						catch (Exception eee)
 						{
+							// A listener failing on the Authenticated notice has had its one notice.
+							if (status == FacebookAuthenticationStatus.Authenticated)
+								return;
 							status = FacebookAuthenticationStatus.RequiresFullAuthentication;
 							if (facebookLoginEvent != null)
 								facebookLoginEvent(status, null);
