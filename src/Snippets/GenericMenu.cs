@@ -47,15 +47,13 @@ namespace Snippets
 		}
 
 		/// <summary>
-		/// Overwrites the top slot; if the stack is empty the index becomes -1 and the write
-		/// throws.
+		/// Overwrites the top slot, also on a full stack; on an empty stack the menu becomes the
+		/// first.
 		/// </summary>
 		public void replaceMenu(GenericMenu menu)
 		{
-			if (currentMenu >= MaxStackedMenus)
-				return;
-
-			currentMenu --;
+			if (currentMenu > 0)
+				currentMenu --;
 			menuStack[currentMenu++] = menu;
 			menu.Initialize();
 		}

@@ -73,14 +73,13 @@ namespace Snippets
 			{
 				GestureSample gs = Microsoft.Xna.Framework.Input.Touch.TouchPanel.ReadGesture();
 
-				// Only Position is mapped into GUI space; Position2 receives just the Y offset,
-				// and the deltas stay raw.
+				// Both positions and both deltas are mapped into GUI space.
 				gs = new GestureSample(
 					gs.GestureType, gs.Timestamp,
 					screenPositionToGUI(new Vector2(gs.Position.X, gs.Position.Y)) + new Vector2(0f, extraYOffset),
-					gs.Position2 + new Vector2(0f, extraYOffset),
-					gs.Delta,
-					gs.Delta2);
+					screenPositionToGUI(new Vector2(gs.Position2.X, gs.Position2.Y)) + new Vector2(0f, extraYOffset),
+					screenDeltaToGame(gs.Delta),
+					screenDeltaToGame(gs.Delta2));
 
 				gestureList.Add(gs);
 			}

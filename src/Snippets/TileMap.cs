@@ -318,6 +318,11 @@ namespace Snippets
         if (ts.y == tileY * 8) conversionTableY[0] = 0; else conversionTableY[0] = -1;
         if (ts.y + ts.h - 8 == tileY * 8) conversionTableY[9] = 7; else conversionTableY[9] = 8;
       }
+      else
+      {
+        conversionTableX[0] = conversionTableY[0] = -1;
+        conversionTableX[9] = conversionTableY[9] = 8;
+      }
 
       for (py = 0; py < 10; py++)
         for (px = 0; px < 10; px++)
