@@ -6,31 +6,12 @@ using Xunit;
 
 namespace TordeNo.Tests
 {
-	/// <summary>Sleeps until a frame is slow (50 ms or more) while the player walks, and there sets the walk at 0.94 s, so
-	/// that frame's step takes it past the puff at 0.95 s and over the loop's end at 1 s.</summary>
-	class SlowWalkFrame : GameComponent
-	{
-		public Particle[] before;
-		public SlowWalkFrame(Game game) : base(game) {}
-		public override void Update(GameTime t)
-		{
-			if (before != null)
-				return;
-			if (t.ElapsedGameTime.TotalSeconds < 0.05 || !g.player.anim.isType(Anim.Walk))
-			{
-				System.Threading.Thread.Sleep(60);
-				return;
-			}
-			before = ((Particle[])GameJobs.particles.GetValue(null)).Where(p => p.used).ToArray();
-			g.player.anim.setTime(0.94f);
-		}
-	}
-
 	// Playing (J05-J10). The levels used: world 1 level 9 and world 2 level 1 are 10x10 rooms with the start at
 	// 1;1, coconuts at 4;1 8;1 1;4 8;4 4;8, a pink coconut at 1;8 and a ghost (world 2: a werewolf) at 8;8.
 	public partial class GameJobs
 	{
-		internal static readonly System.Reflection.FieldInfo particles = typeof(ParticleManager).GetField("particle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		static readonly System.Reflection.FieldInfo particles = typeof(ParticleManager).GetField("particle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		static int walkSmoke() => ((Particle[])particles.GetValue(null)).Count(p => p.used && p.type == ParticleType.WalkSmoke);
 
 		// A level started as the level menu starts it.
 		void playStart(int world, int level)
@@ -73,13 +54,9 @@ namespace TordeNo.Tests
 				game.touch(fromX, fromY, 2, toX, toY);
 				if (x == 1 && z == 8)
 				{
-					// a slow frame that takes the walk from before its puff at 95% over the loop's end still puffs there
-					SlowWalkFrame slow = null;
-					game.onGame(() => XNAMain.instance.Components.Add(slow = new SlowWalkFrame(XNAMain.instance)));
-					game.waitFor(() => slow.before != null);
-					game.frames(1);
-					game.onGame(() => XNAMain.instance.Components.Remove(slow));
-					Assert.Contains(game.onGame(() => ((Particle[])particles.GetValue(null)).Where(p => p.used).ToArray()), p => !slow.before.Contains(p));
+					// a slow frame (50 ms) that takes the walk from before its puff at 95% over the loop's end still puffs there
+					game.waitFor(() => g.player.anim.isType(Anim.Walk));
+					Assert.True(game.onGame(() => { int used = walkSmoke(); g.player.anim.setTime(0.94f); g.tordeNoTime.secondsThisFrame = 0.05f; g.player.render(); return walkSmoke() > used; }));
 				}
 				game.waitFor(() => g.player.currentDirection == Direction4Ways.None || g.partida.endLevel);
 				if (x == 1 && z == 8)
