@@ -96,56 +96,56 @@ namespace Snippets
 		
 		public static Microsoft.Xna.Framework.Graphics.Texture2D loadETC1(Microsoft.Xna.Framework.Graphics.GraphicsDevice gd, string fn)
 		{
-			var a = FileIO.readContentFile(fn);
-			a = GZipTools.getDecompressedStream(a);
-			if (a == null)
+			var ms = FileIO.readContentFile(fn);
+			ms = GZipTools.getDecompressedStream(ms);
+			if (ms == null)
 			{
 				return null;
 			}
-			var j = a.ToArray();
+			var bytes = ms.ToArray();
 			// Expects the header "PKM 10" after decompression; any mismatch returns null.
-			if (j[0] != 80)
+			if (bytes[0] != 80)
 			{
 				return null;
 			}
-			if (j[1] != 75)
+			if (bytes[1] != 75)
 			{
 				return null;
 			}
-			if (j[2] != 77)
+			if (bytes[2] != 77)
 			{
 				return null;
 			} 
-			if (j[3] != ' ')
+			if (bytes[3] != ' ')
 			{
 				return null;
 			}
-			if (j[4] != '1')
+			if (bytes[4] != '1')
 			{
 				return null;
 			} 
-			if (j[5] != '0')
+			if (bytes[5] != '0')
 			{
 				return null;
 			}
 			// Header fields are big-endian 16-bit values: format at 6, padded width at 8, padded
 			// height at 10.
-			var num = j[6] * 256 + j[7];
-			var num2 = j[8] * 256 + j[9];
-			var num3 = j[10] * 256 + j[11];
-			var num4 = j[12];
-			var num5 = j[13];
-			var num6 = j[14];
-			var num7 = j[15];
+			var format = bytes[6] * 256 + bytes[7];
+			var width = bytes[8] * 256 + bytes[9];
+			var height = bytes[10] * 256 + bytes[11];
+			var origWidthHigh = bytes[12];
+			var origWidthLow = bytes[13];
+			var origHeightHigh = bytes[14];
+			var origHeightLow = bytes[15];
 			// ETC1 stores 8 bytes per 4x4 block; e.g. 256x128 gives 64*32*8 = 16384 bytes.
-			int k = (num2 / 4 * (num3 / 4)) * 8;
-			if (num != 0)
+			int dataSize = (width / 4 * (height / 4)) * 8;
+			if (format != 0)
 			{
 				throw new Exception ("Unknown format!");
 			}
-			var ret = new Microsoft.Xna.Framework.Graphics.Texture2D(gd, num2, num3, false, Microsoft.Xna.Framework.Graphics.SurfaceFormat.RgbEtc1);
+			var ret = new Microsoft.Xna.Framework.Graphics.Texture2D(gd, width, height, false, Microsoft.Xna.Framework.Graphics.SurfaceFormat.RgbEtc1);
 			// Pixel data starts after the 16-byte header.
-			ret.SetData(0, null, j, 16, k);
+			ret.SetData(0, null, bytes, 16, dataSize);
 			
 			return ret;
 		}
