@@ -88,16 +88,15 @@ namespace Snippets
             List<KMLTree> children = tree.findAll(null);
             foreach (KMLTree t in children)
             {
-                object k = t.getValue();
-                if (k is string)
+                object value = t.getValue();
+                if (value is string)
                 {
-                    translation[t.getKey()] = (k as string);
+                    translation[t.getKey()] = (value as string);
                 }
                 else
                 {
-                    byte[] str = (k as byte[]);
-                    string jj = System.Text.Encoding.UTF8.GetString(str, 0, str.Length);
-                    translation[t.getKey()] = jj;
+                    byte[] bytes = (value as byte[]);
+                    translation[t.getKey()] = System.Text.Encoding.UTF8.GetString(bytes, 0, bytes.Length);
                 }
             }
 
@@ -126,18 +125,17 @@ namespace Snippets
 
                 }
 
-                byte[] str = (ms.ToArray());
+                byte[] bytes = ms.ToArray();
 
-                string s = Encoding.UTF8.GetString(str, 0, str.Length);
+                string s = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 
                 System.Xml.Linq.XDocument xmlDoc = System.Xml.Linq.XDocument.Parse(s);
-                var resource = xmlDoc.Descendants("resources");
 
                 var strings = xmlDoc.Descendants("string");
                 foreach (var st in strings)
                 {
-                    string name = st.Attribute("name").Value.ToString();
-                    string value = st.Value.ToString();
+                    string name = st.Attribute("name").Value;
+                    string value = st.Value;
 
                     if (replaceCRonName)
                     {
