@@ -104,9 +104,7 @@ namespace Snippets
 		{
 			fn = fn.Replace("\\", "/");
 			String dir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-			String fullName = System.IO.Path.Combine(dir,fn);
-
-			return fullName;
+			return System.IO.Path.Combine(dir,fn);
 		}
 		
 		public static MemoryStream readLocalFile(String fn)
@@ -167,8 +165,7 @@ namespace Snippets
 					byte[] fileData = new byte[fileSize];
 					fs.Read(fileData, 0, (int)fileSize);
 
-					MemoryStream ms = new MemoryStream(fileData);
-					return ms;
+					return new MemoryStream(fileData);
 				}
 			}
 			catch

@@ -33,10 +33,9 @@ namespace Snippets
 		public static Vector2 screenPositionToGUI(Vector2 screenPos)
 		{
 			// For example start (100,0) and zoom 0.5 map screen x 300 to GUI x 100.
-			Vector2 vOutput = new Vector2(
+			return new Vector2(
 				(-guiTransformPosition.X + screenPos.X) * guiTransformZoom.X,
 				(-guiTransformPosition.Y + screenPos.Y) * guiTransformZoom.Y);
-			return vOutput;
 		}
 
 		public static Rectangle screenRectToGUI(Rectangle rect)
@@ -54,11 +53,11 @@ namespace Snippets
 			return new Rectangle(retX, retY, retWidth, retHeight);
 		}
 
-		private static Vector2 screenDeltaToGame(Vector2 screenPos)
+		private static Vector2 screenDeltaToGame(Vector2 screenDelta)
 		{
 			return new Vector2(
-				screenPos.X * guiTransformZoom.X,
-				screenPos.Y * guiTransformZoom.Y);
+				screenDelta.X * guiTransformZoom.X,
+				screenDelta.Y * guiTransformZoom.Y);
 		}
 
 		public static void ClearGestures()

@@ -8,8 +8,7 @@ namespace Snippets
 
         public KThread(KThreadStart startFunc)
         {
-            ThreadStart tt = startFunc.Invoke;
-                thread = new Thread(tt);
+            thread = new Thread(startFunc.Invoke);
         }
 
         Thread thread;
