@@ -71,20 +71,20 @@ namespace TordeNo.Menu {
 		void renderOptions(TordeNoTime gameTime) {
 			int y;
 			int x;
-			int yIni=180;
-			int yList=120;
+			int yStep=180;
+			int yStart=120;
 			x=g.guiWidth/2;
 			for(int i=0;i<6;i++) {
 				// Even i goes in the left column (x-90) and odd i in the right column (x+90). Each
 				// pair shares a row, and rows are 180 apart starting at y=120.
 				x=g.guiWidth/2 - 90*(i%2==0?1:-1);
-				y=yList + (i/2)*yIni;
+				y=yStart + (i/2)*yStep;
 				int j;
 				Rectangle framer=CyraTia.worldNormalFrame;
 				if(g.progress.isLevelLocked(i,0))
-					framer=framer=CyraTia.worldLockedFrame;
+					framer=CyraTia.worldLockedFrame;
 				Rectangle r;
-				int ir;
+				int faceCount;
 				int xFace;
 				r=new Rectangle(x-framer.Width/2+22,y+22,110,110);
 				g.guiSpriteBatch.Draw(MenuGfx.tex,r,MenuGfx.world[i],Color.White);
@@ -100,12 +100,12 @@ namespace TordeNo.Menu {
 				InvisibleButton.place("world"+(i+1),r,false);
 
 			 	List<FacebookUserData> playersOnThisWorld = getUsersAtWorld(i);
-				ir = playersOnThisWorld.Count();
-				if(ir>3) ir=3;
-				for(j=0;j<ir;j++) {
+				faceCount = playersOnThisWorld.Count();
+				if(faceCount>3) faceCount=3;
+				for(j=0;j<faceCount;j++) {
 					// The faces are centred under the frame. Each slot is faceSize+10 wide, so
 					// three faces span 162 units centred on x.
-					xFace = x-(ir)*(faceSize+10)/2 + j*(faceSize+10);
+					xFace = x-(faceCount)*(faceSize+10)/2 + j*(faceSize+10);
 					GTools.renderFacebookFace(xFace+6,y+133,playersOnThisWorld[j],faceSize);
 				}
 			}
