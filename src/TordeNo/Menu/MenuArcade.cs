@@ -104,14 +104,12 @@ namespace TordeNo.Menu
 
 		private void renderLoadingFriends()
 		{
-			string str = "LOADING\nFRIENDS";
-			printMultilineText(g.menuFont, 240, 46, str);
+			printMultilineText(g.menuFont, 240, 46, "LOADING\nFRIENDS");
 		}
 
 		private void renderNoFriendsPlaying()
 		{
 			KFont2 font = g.menuFont;
-			int posX = g.guiWidth / 2;
 			font.setScale(1.45f);
 			string str = "NO FRIENDS\nPLAYING YET!\n\n";
 			if (g.progress.bestArcadeScore == 0)
@@ -128,7 +126,7 @@ namespace TordeNo.Menu
 			int startY = 185;
 			int realY;
 
-			int itemHeight = 400;
+			int itemWidth = 400;
 
 			int _yOffset = (int)yOffset;
 			int centerPosX = g.guiWidth / 2;
@@ -146,8 +144,8 @@ namespace TordeNo.Menu
 
 				visibleObjectsCounter++;
 
-				int x = centerPosX - itemHeight / 2;
-				Rectangle destRect = new Rectangle(x, realY, itemHeight, lineH + 32);
+				int x = centerPosX - itemWidth / 2;
+				Rectangle destRect = new Rectangle(x, realY, itemWidth, lineH + 32);
 				Color col = Color.Cyan;
 				if (friendList[i].id == g.facebook.getCurrentUser().id)
 				{
@@ -157,7 +155,7 @@ namespace TordeNo.Menu
 				Texture2D td = g.facebook.getTexture(friendList[i]);
 				if (td != null)
 				{
-					destRect = new Rectangle(x + itemHeight - sz - 21, realY + 9, sz, sz);
+					destRect = new Rectangle(x + itemWidth - sz - 21, realY + 9, sz, sz);
 					g.guiSpriteBatch.Draw(td, destRect, Color.White);
 
 					destRect.X -= 2;
