@@ -87,7 +87,6 @@ namespace TordeNo.Menu
         void renderOptions(Snippets.TordeNoTime gameTime)
         {
 			int yy = 94;
-            int cx = g.guiWidth / 2;
             Rectangle src = CyraTia.levelNormalBtn;
             GTools.drawMenuBase("SELECT LEVEL", 60);
 

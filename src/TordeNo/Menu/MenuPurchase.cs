@@ -72,7 +72,7 @@ namespace TordeNo.Menu
         public void renderPurchase(string startText, ref int cnt)
         {
             const int space = 98;
-            const int spacex = 120;
+            const int startY = 120;
 
             // A row is drawn only if some product with this prefix is available and both its
             // manual info and store info are found; otherwise cnt is not advanced.
@@ -83,11 +83,8 @@ namespace TordeNo.Menu
             InAppInfo admInfo = g.inAppManager.getInAppByID(str);
             if (info == null || admInfo == null) return;
 
-            int x = spacex;
-            int y = space;
-
             // Rows start at y 120 and step 98: the third row (cnt 2) is at 120 + 196 + yOffset.
-            int py = x + y * (cnt++) + (int)yOffset;
+            int py = startY + space * (cnt++) + (int)yOffset;
             string description = info.description;
             String price = admInfo.formattedPrice;
 
@@ -151,7 +148,6 @@ namespace TordeNo.Menu
                     yOffset = 0;
                 }
 
-                int x = g.guiWidth / 2;
                 renderPurchase("removeads", ref cnt);
                 renderPurchase("cash50", ref cnt);
                 renderPurchase("cash110", ref cnt);
