@@ -66,15 +66,14 @@ namespace TordeNo.Menu {
 			if(tr==null) return;
 
 			int xTrophies;
-			int xCoords;
+			int xPercent;
 			Rectangle r=CyraTia.emptyAchievement;
 			Rectangle rt;
 			rt = new Rectangle(TordeNo.g.guiWidth/2-r.Width/2,y,r.Width,r.Height);
 
 			g.guiSpriteBatch.Draw(CyraTia.tex,rt,r,Color.White);
 			float progress=TrophyManager.getProgress(tr.trophyType);
-			int w=(int)(rt.Width*progress);
-			rt.Width=w;
+			rt.Width=(int)(rt.Width*progress);
 			g.guiSpriteBatch.Draw(CyraTia.tex,rt,CyraTia.fullAchievement,Color.White);
 			if(progress>=1) {
 				g.guiSpriteBatch.Draw(CyraTia.tex,new Vector2(68,y+12),CyraTia.fullStar,Color.White);
@@ -91,9 +90,9 @@ namespace TordeNo.Menu {
 				g.menuFont.print(g.spriteBatch,xTrophies,y+22,arr[0],PrintFlags.CENTER);
 				g.menuFont.print(g.spriteBatch,xTrophies,y+44,arr[1],PrintFlags.CENTER);
 			}
-			xCoords=374;
+			xPercent=374;
 			// The percentage is truncated, not rounded, so 0.999 shows as 99%.
-			g.menuFont.print(g.spriteBatch,xCoords,y+32,String.Format("{0}%",(int)(progress*100.0f)),PrintFlags.CENTER);
+			g.menuFont.print(g.spriteBatch,xPercent,y+32,String.Format("{0}%",(int)(progress*100.0f)),PrintFlags.CENTER);
 		}
 		void renderTrophies(TordeNoTime gameTime) {
 			int yList=98;
@@ -114,17 +113,17 @@ namespace TordeNo.Menu {
 			GTools.beginGuiSpriteBatch(SpriteSortMode.Deferred,BlendState.NonPremultiplied,SamplerState.LinearWrap,DepthStencilState.Default,rs);
 
 			Vector2 h = GTools.screenToGui(new Vector2(0,g.GraphicsDevice.ScissorRectangle.Height));
-			List<Trophy> l = TrophyManager.getAvailableTrophyList();
+			List<Trophy> trophyList = TrophyManager.getAvailableTrophyList();
 
 			// max is how far the list can scroll up. For example, 10 trophies with a 98 spacing
 			// and a 600-high visible area gives 980-600+16=396. If the list fits, max is negative,
 			// and the two clamps then force yOffset to 0 or above.
-			int max = l.Count()*yList - (int)h.Y + 16;
+			int max = trophyList.Count()*yList - (int)h.Y + 16;
 			if(yOffset<-max) yOffset=-max;
 			if(yOffset>0) yOffset=0;
 
-			for(int i=0;i<l.Count;i++) {
-				renderTrophy(y+yList*i+(int)yOffset,l[i]);
+			for(int i=0;i<trophyList.Count;i++) {
+				renderTrophy(y+yList*i+(int)yOffset,trophyList[i]);
 			}
 
 			// The batch is restarted without the scissor so the swipe hints can be drawn outside
