@@ -128,7 +128,7 @@ namespace TordeNo.Menu
                         break;
 
                     case "giftizClick":
-                        Com.Purplebrain.Giftiz.Sdk.GiftizSDK.Inner.ButtonClicked((Android.App.Activity)g.activity);
+                        Com.Purplebrain.Giftiz.Sdk.GiftizSDK.Inner.ButtonClicked(g.activity);
                         break;
                 }
             }
@@ -143,8 +143,7 @@ namespace TordeNo.Menu
             
             
             Rectangle drc = new Rectangle( x - src.Width/2, y - src.Height/2, src.Width, src.Height );
-            SpriteBatch sb = g.guiSpriteBatch;
-            sb.Draw(CyraTia.tex, drc, src, Color.White);
+            g.guiSpriteBatch.Draw(CyraTia.tex, drc, src, Color.White);
             
             // Hit area is 16 pixels in from each side and 12 from top and bottom, smaller than the
             // drawn image.
@@ -162,9 +161,9 @@ namespace TordeNo.Menu
 
             if (showRemoveAds)
             {
-                Rectangle ckc = new Rectangle(TordeNo.g.guiWidth-100-5, 85, 100, 100);
-                TordeNo.g.guiSpriteBatch.Draw(MenuGfx.tex, ckc, MenuGfx.noAds, Color.White);
-                TordeNo.Gui.InvisibleButton.place("noAds", ckc, false);
+                Rectangle noAdsDst = new Rectangle(TordeNo.g.guiWidth-100-5, 85, 100, 100);
+                TordeNo.g.guiSpriteBatch.Draw(MenuGfx.tex, noAdsDst, MenuGfx.noAds, Color.White);
+                TordeNo.Gui.InvisibleButton.place("noAds", noAdsDst, false);
                 
             }
             
@@ -207,7 +206,7 @@ namespace TordeNo.Menu
             // Status is polled from the SDK at most every 5 seconds and kept between polls.
             if (g.tordeNoTime.everyNthMili(5000))
             {
-                giftizButtonStatus = Com.Purplebrain.Giftiz.Sdk.GiftizSDK.Inner.GetButtonStatus((Android.App.Activity)g.activity);
+                giftizButtonStatus = Com.Purplebrain.Giftiz.Sdk.GiftizSDK.Inner.GetButtonStatus(g.activity);
             }
 
             
