@@ -245,8 +245,8 @@ class MenuPopups : GenericMenu
 			string[] parts = str.Split(new char[] { '\n' });
 			for (int i = 0; i < parts.Length; ++i)
 			{
-				string x = parts[i].Replace("\t", "").Replace("\r", "");
-				g.menuFont.print(g.spriteBatch, g.guiWidth / 2, y + dy * i, x, PrintFlags.XCenter | PrintFlags.Interline);
+				string line = parts[i].Replace("\t", "").Replace("\r", "");
+				g.menuFont.print(g.spriteBatch, g.guiWidth / 2, y + dy * i, line, PrintFlags.XCenter | PrintFlags.Interline);
 			}
 		}
 

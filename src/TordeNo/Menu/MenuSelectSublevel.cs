@@ -27,8 +27,8 @@ namespace TordeNo.Menu {
             for (int i = 0; i < 8; i++) {
                 int real = g.mainFSM.getRealLevel(g.currentWorld, i);
 
-                var txtFileName = string.Format("Content/thumbs/thumb{0}.jpg", real);
-                sublevelImages[i] = Tools.safeLoadRawTexture2D(txtFileName);
+                var thumbFileName = string.Format("Content/thumbs/thumb{0}.jpg", real);
+                sublevelImages[i] = Tools.safeLoadRawTexture2D(thumbFileName);
             }
 		}
 

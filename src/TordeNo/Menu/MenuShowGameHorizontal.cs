@@ -96,7 +96,7 @@ namespace TordeNo.Menu
 
         void renderOptions(TordeNoTime gameTime )
         {
-            int x,y = 125,h=80;
+            int x,spacing = 125,startY=80;
 
             Rectangle scaledRect = new Rectangle(0, 0, g.ui.mainMenuContainer.Width, g.ui.mainMenuContainer.Height);
             // The corners of the container texture are 32 px. The negative values appear to count
@@ -119,15 +119,15 @@ namespace TordeNo.Menu
             // Buttons are centred in the right quarter of the GUI, 125 px apart from y = 80.
             x = 3*g.guiWidth / 4 + 32;
 
-            AdiButton1.drawButton("try", "TRY OUR FREE GAME", g.guiSpriteBatch, x, h, null, minTilesX:320,textProp:0.48f);
-            AdiButton1.drawButton("moreGames", "MORE GAMES", g.guiSpriteBatch, x, h+y, normalColor:null, textProp:0.57f);
+            AdiButton1.drawButton("try", "TRY OUR FREE GAME", g.guiSpriteBatch, x, startY, null, minTilesX:320,textProp:0.48f);
+            AdiButton1.drawButton("moreGames", "MORE GAMES", g.guiSpriteBatch, x, startY+spacing, normalColor:null, textProp:0.57f);
             if (isExitAd == false)
             {
-                AdiButton1.drawButton("back", "NO, THANKS", g.guiSpriteBatch, x, h+y*2, new Color(232, 232, 232), 0, 0.57f, new Color(232, 232, 232));
+                AdiButton1.drawButton("back", "NO, THANKS", g.guiSpriteBatch, x, startY+spacing*2, new Color(232, 232, 232), 0, 0.57f, new Color(232, 232, 232));
             }
             else
             {
-                AdiButton1.drawButton("exit", "EXIT", g.guiSpriteBatch, x, h + y * 2, new Color(232, 232, 232), 0, 0.57f, new Color(232, 232, 232));
+                AdiButton1.drawButton("exit", "EXIT", g.guiSpriteBatch, x, startY + spacing * 2, new Color(232, 232, 232), 0, 0.57f, new Color(232, 232, 232));
             }
 
         }
