@@ -12,10 +12,10 @@ namespace TordeNo
 	/// </summary>
 	static class ScoreboardRender
 	{
-		static StringBuilder str_sc0 = new StringBuilder(64);
-		static StringBuilder str_sc1 = new StringBuilder(64);
-		static StringBuilder str_sc2 = new StringBuilder(64);
-		static string str_sc3 = "/";
+		static StringBuilder coconutsFractionText = new StringBuilder(64);
+		static StringBuilder totalCoconutsText = new StringBuilder(64);
+		static StringBuilder eatenCoconutsText = new StringBuilder(64);
+		static string slashText = "/";
 
 		public static Rectangle getCoconutScorePosition()
 		{
@@ -27,15 +27,15 @@ namespace TordeNo
 			g.ingameFont.fixedFontSize = 15;
 			int x = 353;
 			int y = g.guiHeight - 49;
-			g.ingameFont.print(g.guiSpriteBatch, x, y, str_sc3, PrintFlags.AnchorRight | PrintFlags.FixedFont);
-			g.ingameFont.print(g.guiSpriteBatch, x + 12, y, str_sc1, PrintFlags.FixedFont);
+			g.ingameFont.print(g.guiSpriteBatch, x, y, slashText, PrintFlags.AnchorRight | PrintFlags.FixedFont);
+			g.ingameFont.print(g.guiSpriteBatch, x + 12, y, totalCoconutsText, PrintFlags.FixedFont);
 
 			x -= 36;
 			// scoreScaleTime makes the collected-coconut count rise and grow, then settle; it
 			// counts down by frame time and stops at 0.
 			int rise = (int)(scoreScaleTime * 40f);
 			g.ingameFont.setScale(1 + scoreScaleTime * 2);
-			g.ingameFont.print(g.guiSpriteBatch, x, y - rise, str_sc2,
+			g.ingameFont.print(g.guiSpriteBatch, x, y - rise, eatenCoconutsText,
 				PrintFlags.AnchorRight | PrintFlags.FixedFont | PrintFlags.AnchorMiddle);
 			g.ingameFont.setScale(1);
 
@@ -196,14 +196,14 @@ namespace TordeNo
 
 			scoreText.Clear().ConcatFormat("Score:{0}", (int)printedScore);
 
-			str_sc0.Clear().ConcatFormat("{0}/{0}", g.level.nCoconuts);
-			str_sc1.Clear().ConcatFormat("{0}", g.level.nCoconuts);
+			coconutsFractionText.Clear().ConcatFormat("{0}/{0}", g.level.nCoconuts);
+			totalCoconutsText.Clear().ConcatFormat("{0}", g.level.nCoconuts);
 
 			// Zero-padded so the width stays fixed: 2 digits below 100 coconuts, otherwise 3.
 			if (g.level.nCoconuts < 100)
-				str_sc2.Clear().ConcatFormat("{0:00}", g.partida.eatenCoconuts);
+				eatenCoconutsText.Clear().ConcatFormat("{0:00}", g.partida.eatenCoconuts);
 			else
-				str_sc2.Clear().ConcatFormat("{0:000}", g.partida.eatenCoconuts);
+				eatenCoconutsText.Clear().ConcatFormat("{0:000}", g.partida.eatenCoconuts);
 		}
 
 		static float printedScore = 0;
