@@ -212,7 +212,7 @@ namespace TordeNo.Networking
 						{
 							if (abort != null)
 							{
-								((IDisposable)(abort)).Dispose();
+								abort.Dispose();
 							}
 						}
 					}
@@ -241,7 +241,7 @@ namespace TordeNo.Networking
 	                {
 						if (receiveStream != null)
 						{
-							((IDisposable)(receiveStream)).Dispose();
+							receiveStream.Dispose();
 						}
 	                }
 	            }
@@ -249,7 +249,7 @@ namespace TordeNo.Networking
 	            {
 	                if (wr != null)
 	                {
-	                    ((IDisposable)(wr)).Dispose();
+	                    wr.Dispose();
 	                }
 	            }
 
@@ -434,11 +434,11 @@ namespace TordeNo.Networking
 						kml.writeProperty("message");
 						kml.incTabLevel();
 	
-						byte[] x = (w.kmlData.getStream() as MemoryStream).ToArray();
-						string y = encrypt.encryptToBase64(x, password);
+						byte[] messageData = (w.kmlData.getStream() as MemoryStream).ToArray();
+						string encryptedData = encrypt.encryptToBase64(messageData, password);
 	
 						kml.writeProperty("dataType", w.dataType);
-						kml.writeProperty("sentData", y);
+						kml.writeProperty("sentData", encryptedData);
 						kml.writeProperty("phpFile", w.phpFile);
 						kml.decTabLevel();
 						kml.writeProperty("/message");
@@ -457,12 +457,12 @@ namespace TordeNo.Networking
 
             KMLReaderStatus state;
 
-            int x;
+            int size;
 
             url = "";
             do
             {
-                state = kml.readHeader(out command, out x);
+                state = kml.readHeader(out command, out size);
 
                 if (state != KMLReaderStatus.Ok) return;     // Wrong things
 
