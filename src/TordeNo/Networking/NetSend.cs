@@ -43,9 +43,9 @@ namespace TordeNo.Networking
             kml.writeProperty("nRecords", 20);
             if (friendIDs != null && friendIDs.Length > 0)
             {
-                byte[] twitterBytes = new byte[friendIDs.Length * 4];
-                System.Buffer.BlockCopy(friendIDs, 0, twitterBytes, 0, twitterBytes.Length);
-                kml.writeBinaryProperty("friends", twitterBytes);
+                byte[] friendIDBytes = new byte[friendIDs.Length * 4];
+                System.Buffer.BlockCopy(friendIDs, 0, friendIDBytes, 0, friendIDBytes.Length);
+                kml.writeBinaryProperty("friends", friendIDBytes);
             }
             
             NetThread.addMessageToRequestQueue("askRecords.php", "TABLE", kml);

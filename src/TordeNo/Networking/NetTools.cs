@@ -42,8 +42,7 @@ namespace TordeNo.Networking
                     break;
                 switch(tagStr){
                     case "id":{
-                    	int newID = reader.readInteger();
-						g.cfg.onlineID = newID;
+                    	g.cfg.onlineID = reader.readInteger();
 					}break;
 					
 					case "ip":{
@@ -92,7 +91,7 @@ namespace TordeNo.Networking
 					}break;
 					
 					case "logLevel":{
-						g.cfg.logLevel = (int)reader.readInteger();
+						g.cfg.logLevel = reader.readInteger();
 					}break;
 					
 					case "name":{
@@ -133,7 +132,7 @@ namespace TordeNo.Networking
 
 					case "iaae": {
 
-						g.cfg.iapAcumulateErrors = (int)reader.readInteger();
+						g.cfg.iapAcumulateErrors = reader.readInteger();
 					} break;
 
 					// Unknown tags are skipped so that a newer server can add fields without
@@ -151,10 +150,10 @@ namespace TordeNo.Networking
         /// </summary>
         public static KMLWriter getAdInfo()
         {
-            KMLWriter nammu;
-            nammu = new KMLWriter(new MemoryStream());
-            nammu.writeProperty("gameID", 13);
-            return nammu;
+            KMLWriter kml;
+            kml = new KMLWriter(new MemoryStream());
+            kml.writeProperty("gameID", 13);
+            return kml;
         }
 
         /// <summary>
