@@ -222,14 +222,14 @@ namespace TordeNo
 		{
 			if (friendList == null)
 				return;
-			foreach (var tex in friendList)
+			foreach (var friend in friendList)
 			{
 				// Clearing streamRequested and loadingImageFromStream allows a new download and
 				// its upload.
-				tex.streamRequested = false;
-				tex.loadingImageFromStream = false;
-				tex.imageStream = null;
-				tex.tex = null;
+				friend.streamRequested = false;
+				friend.loadingImageFromStream = false;
+				friend.imageStream = null;
+				friend.tex = null;
 			}
 		}
 
@@ -261,8 +261,7 @@ namespace TordeNo
 			// A failed download leaves no stream; streamRequested stays set, so it is not retried.
 			try
 			{
-				var imageStreamReader = await client.GetByteArrayAsync(url);			
-				byte[] imageData = imageStreamReader;
+				byte[] imageData = await client.GetByteArrayAsync(url);
 				user.imageStream = new MemoryStream(imageData);
 			}
 			catch { }
