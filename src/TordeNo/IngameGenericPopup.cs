@@ -72,7 +72,7 @@ namespace TordeNo
 				yPos = -80 + (int)(currentTime * banner);
 				break;
 			case Status.Pausing:	
-				yPos = -80 + (int)(banner);
+				yPos = -80 + banner;
 				break;
 			case Status.Quitting:
 				yPos =  -80 + (int)((1 - currentTime) * banner);

@@ -46,7 +46,7 @@ namespace TordeNo
 			int i = (int)tt;
 
 			// Types outside the progress array are ignored, so unknown types never throw.
-			if (i < 0 || i >= (int)g.progress.trophyProgress.Length)
+			if (i < 0 || i >= g.progress.trophyProgress.Length)
 			{
 				return;
 			}
@@ -84,7 +84,7 @@ namespace TordeNo
 		/// </summary>
 		public static float getProgress(TrophyType tt)
 		{
-			if ((int)tt < 0 || (int)tt >= (int)g.progress.trophyProgress.Length)
+			if ((int)tt < 0 || (int)tt >= g.progress.trophyProgress.Length)
 			{
 				return 0;
 			}
