@@ -54,7 +54,7 @@ namespace TordeNo {
 			deadRotation = 0.0f;
 			deadScale = 1.0f;
 			anim = new DorrarenAnimationPlayer(g.model.dragon);
-			anim.setAnimation((int)Anim.Wait);
+			anim.setAnimation(Anim.Wait);
 		}
 
 		protected override void resetMode() {
@@ -79,16 +79,16 @@ namespace TordeNo {
 			// Adding 0.5 places the coin at the centre of the current cell rather than at its
 			// corner.
 			Vector2 pos = new Vector2(position.cellX + 0.5f, position.cellZ + 0.5f);
-			var icon = new MoneyObject();
-			icon.moneyPlus = 1;
-			icon.setStaticSpriteRectangle(IngameGfx.yellowCoconut);
-			icon.scale = 1.6f;
-			icon.noScore = true;
-			icon.type = GameObjectEnum.Coin1;
-			icon.position = new Position(pos);
-			icon.lastPosition = icon.position;
-			icon.visible = true;
-			g.level.addToObjectList(icon);
+			var coin = new MoneyObject();
+			coin.moneyPlus = 1;
+			coin.setStaticSpriteRectangle(IngameGfx.yellowCoconut);
+			coin.scale = 1.6f;
+			coin.noScore = true;
+			coin.type = GameObjectEnum.Coin1;
+			coin.position = new Position(pos);
+			coin.lastPosition = coin.position;
+			coin.visible = true;
+			g.level.addToObjectList(coin);
 			// The level's coconut count is raised with each laid coin, so level totals include
 			// dragon-laid coins.
 			g.level.nCoconuts++;
@@ -284,7 +284,7 @@ namespace TordeNo {
 			deadRotation = 0.0f;
 			deadScale = 1.0f;
 			anim = new DorrarenAnimationPlayer(g.model.ghost);
-			anim.setAnimation((int)Anim.Wait);
+			anim.setAnimation(Anim.Wait);
 		}
 
 		public float getSpeed(bool turnSpeed) {
@@ -403,9 +403,9 @@ namespace TordeNo {
             if ( enemyMode == EnemyFSMMode.ChaseMode )
             {
                 FollowPathResult result = processChasePlayer();
-                // Any non-default path result pushes the chase timer back to 1 second, so the
-                // chase lasts while a path to the player keeps being found.
-                if(result != default(FollowPathResult)) {
+                // Any result other than OK (no path, or a turn-around) sets the mode timer to
+                // 1 second.
+                if(result != FollowPathResult.OK) {
                     currentModeTimeLeft = 1.0f;
                 }
             }
@@ -498,7 +498,7 @@ namespace TordeNo {
 			deadRotation = 0.0f;
 			deadScale = 1.0f;
 			anim = new DorrarenAnimationPlayer(g.model.orc);
-			anim.setAnimation((int)Anim.Wait);
+			anim.setAnimation(Anim.Wait);
 		}
 
 		protected override void resetMode() {
@@ -733,7 +733,7 @@ namespace TordeNo {
 			deadRotation = 0.0f;
 			deadScale = 1.0f;
 			anim = new DorrarenAnimationPlayer(g.model.werewolf);
-			anim.setAnimation((int) Anim.Wait);
+			anim.setAnimation(Anim.Wait);
 		}
 
 		public float getSpeed(bool turnSpeed) {

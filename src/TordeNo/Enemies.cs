@@ -659,11 +659,11 @@ namespace TordeNo
 		// ------------------------------------------------------------------------------------------------ //
 		protected void panicTurnAround()
 		{
-			Direction4Ways invNew = GTools.getInverseDirection( direction );
-			Direction4Ways newDir = GTools.vectorToDirection( g.player.position.getVector2() - position.getVector2() );
-			if( invNew != newDir )
+			Direction4Ways reverseDir = GTools.getInverseDirection( direction );
+			Direction4Ways toPlayerDir = GTools.vectorToDirection( g.player.position.getVector2() - position.getVector2() );
+			if( reverseDir != toPlayerDir )
 			{
-				setDirection( invNew );
+				setDirection( reverseDir );
 				Vector2 targetPos = GTools.directionToVector( direction );
 				targetPos.X += position.cellX;
 				targetPos.Y += position.cellZ;
