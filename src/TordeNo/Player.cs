@@ -357,8 +357,6 @@ namespace TordeNo
                 return false;
             }
 
-            Cell current = g.level.getCellAt(position.cellX, position.cellZ);
-
             //no podem anar on hi haja una paret
             if (cell.isWall)
             {
@@ -411,9 +409,7 @@ namespace TordeNo
             int newX = position.cellX + addx + offsetX;
             int newZ = position.cellZ + addz + offsetZ;
 
-            Cell nextCell = g.level.getCellAt(newX, newZ);
-
-            return nextCell;
+            return g.level.getCellAt(newX, newZ);
         }
 
         /// <summary>
