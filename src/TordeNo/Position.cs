@@ -168,11 +168,11 @@ namespace TordeNo
             if (targetRotation != currentRotation)
             {
                 //a quina velocitat girara...
-                float speed1 = g.tordeNoTime.secondsThisFrame * speedObject.getSpeed(true);
+                float turnStep = g.tordeNoTime.secondsThisFrame * speedObject.getSpeed(true);
 
                 if (mustRotateRight(currentRotation, targetRotation))
                 {
-                    currentRotation = normalizeAngle(currentRotation - speed1);
+                    currentRotation = normalizeAngle(currentRotation - turnStep);
 
                     //Si quan afegim gir a dreta no cal girar a dreta es que ja haviem arribat
                     if (!mustRotateRight(currentRotation, targetRotation))
@@ -183,7 +183,7 @@ namespace TordeNo
                 }
                 else
                 {
-                    currentRotation = normalizeAngle(currentRotation + speed1);
+                    currentRotation = normalizeAngle(currentRotation + turnStep);
 
                     //Si ara cal girar a dreta es que ja haviem arribat
                     if (mustRotateRight(currentRotation, targetRotation))
@@ -196,9 +196,9 @@ namespace TordeNo
             }
 
             //DISTANCIA I VELOCITAT
-            float speed2 = g.tordeNoTime.secondsThisFrame * speedObject.getSpeed(false);
+            float moveStep = g.tordeNoTime.secondsThisFrame * speedObject.getSpeed(false);
 
-            speed2 *= g.partida.speedMultiplier;
+            moveStep *= g.partida.speedMultiplier;
 
 
             //en direccions esquerra i dreta es va mes lent
@@ -206,13 +206,13 @@ namespace TordeNo
             {
                 // Horizontal moves go at 88% speed, for example 4.5 × 0.88 ≈ 3.96 cells per
                 // second.
-                speed2 *= 0.88f;
+                moveStep *= 0.88f;
             }
 
             switch (dir)
             {
                 case Direction4Ways.Up:
-                    offsetZ -= speed2;
+                    offsetZ -= moveStep;
                     // A crossing is the sign flip of the offset toward the target centre. The
                     // overshoot is kept, not clamped.
                     if (offsetZ < 0)
@@ -222,7 +222,7 @@ namespace TordeNo
                     }
                     break;
                 case Direction4Ways.Down:
-                    offsetZ += speed2;
+                    offsetZ += moveStep;
                     if (offsetZ > 0)
                     {
                         crossedBoundary = true;
@@ -230,7 +230,7 @@ namespace TordeNo
                     }
                     break;
                 case Direction4Ways.Left:
-                    offsetX -= speed2;
+                    offsetX -= moveStep;
                     if (offsetX < 0)
                     {
                         crossedBoundary = true;
@@ -238,7 +238,7 @@ namespace TordeNo
                     }
                     break;
                 case Direction4Ways.Right:
-                    offsetX += speed2;
+                    offsetX += moveStep;
                     if (offsetX > 0)
                     {
                         crossedBoundary = true;
