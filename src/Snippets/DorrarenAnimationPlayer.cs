@@ -124,7 +124,7 @@ namespace Snippets
 
 			// Example: s.time=1, e.time=3, time=2 gives a progress of 0.5, so the bone is halfway
 			// between the two keys.
-			float progress = ((time - s.time) / (float)(e.time - s.time));
+			float progress = ((time - s.time) / (e.time - s.time));
 			scale = Microsoft.Xna.Framework.Vector3.Lerp(s.scale, e.scale, progress);
 			rotation = Microsoft.Xna.Framework.Quaternion.Slerp(s.rotation, e.rotation, progress);
 			translation = Microsoft.Xna.Framework.Vector3.Lerp(s.translation, e.translation, progress);

@@ -137,7 +137,7 @@ namespace Snippets
       // 0x0305 is column 5, row 3.
       int px = td.index & 0xff;
       int py = (td.index >> 8) & 0xff;
-      return (uint)bmp.getTileProperty(px, py, nBit, nBits);
+      return bmp.getTileProperty(px, py, nBit, nBits);
     }
 
     /// <summary> Checks the space of the tile map pixels at x,y, with a wxh size </summary>
