@@ -120,8 +120,7 @@ namespace Snippets
         public MacroSprite getMacroSprite()
         {
             Sequence s = animation.seqList[nSeq];
-            int offms = s.frame[offseq].nSprite;
-            return animation.spriteList[offms];
+            return animation.spriteList[s.frame[offseq].nSprite];
         }
 
 

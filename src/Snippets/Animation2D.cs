@@ -135,8 +135,7 @@ namespace Snippets {
 						ss.tx = cpp.atoi(data[4]);
 						ss.ty = cpp.atoi(data[5]);
 						ss.flipInfo = cpp.atoi(data[6]);
-						int a = cpp.atoi(data[7]);
-						ss.texIndex = a;
+						ss.texIndex = cpp.atoi(data[7]);
 						sprite.subspriteList.Add(ss);
 						break;
 					default:

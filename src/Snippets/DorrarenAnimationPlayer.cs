@@ -235,8 +235,7 @@ namespace Snippets
 		/// <param name="nameInsideModel">Name of the animation as written inside Autodesk Maya</param>
 		public DorrarenAnimationPlayer setAnimation(string nameInsideModel)
 		{
-			DorrarenAnimation ka = model.getAnimationByName(nameInsideModel);
-			return setAnimation(ka);
+			return setAnimation(model.getAnimationByName(nameInsideModel));
 		}
 
 		/// <summary>
@@ -244,8 +243,7 @@ namespace Snippets
 		/// </summary>
 		public DorrarenAnimationPlayer setAnimation(int index)
 		{
-			DorrarenAnimation ka = model.getAnimationByIndex(index);
-			return setAnimation(ka);
+			return setAnimation(model.getAnimationByIndex(index));
 		}
 
 		/// <summary>

@@ -18,8 +18,7 @@ namespace Snippets
 		{
 			// The order is scale, then rotation, then translation, as XNA row-vector matrices
 			// require.
-			Matrix m = Matrix.CreateScale(scale) * Matrix.CreateFromQuaternion(rotation) * Matrix.CreateTranslation(translation);
-			return m;
+			return Matrix.CreateScale(scale) * Matrix.CreateFromQuaternion(rotation) * Matrix.CreateTranslation(translation);
 		}
 
 		/// <summary>

@@ -558,9 +558,7 @@ namespace Snippets
             if (idx < 0 || idx >= meshList.Length)
                 return null;
 
-            var ret = meshList[idx];
-
-            return ret;
+            return meshList[idx];
         }
 
         public List<Texture2D> getTextureList()

@@ -45,7 +45,7 @@ namespace Snippets
     /// <summary> Clones the layer. Not traditional deep copy since data is a reference to the same memory. </summary>
     public TileLayer clone()
     {
-      TileLayer ret = new TileLayer
+      return new TileLayer
       {
         id = this.id, name = this.name
       , posX = this.posX, posY = this.posY
@@ -54,7 +54,6 @@ namespace Snippets
       , zValue = this.zValue, color = this.color
       , data = this.data
       };
-      return ret;
     }
 
     public bool create(int x, int y, int sx, int sy)
