@@ -18,12 +18,12 @@ namespace TordeNo
         /// objects are dropped without any error. Loops that read this array stop at the first null
         /// slot.
         /// </summary>
-        public GameObject[] objectList = new GameObject[1024];
+        public GameObject[] objectList = new GameObject[MaxObjects];
         /// <summary>
         /// Enemies go into the first free slot, so live entries stay packed at the front and
         /// sendMessageToEnemies can stop at the first null.
         /// </summary>
-        public GenericEnemy[] enemyList = new GenericEnemy[256];
+        public GenericEnemy[] enemyList = new GenericEnemy[MaxEnemies];
         [XmlIgnoreAttribute]
         public List<StaticCamera> cameraList = new List<StaticCamera>();
 
@@ -84,14 +84,7 @@ namespace TordeNo
 
         private MemoryStream openLevelFile(string subfn)
         {
-            MemoryStream ret = null;
-
-			if (ret == null)
-			{
-				ret = FileIO.readContentFile(subfn);
-			}
-
-            return ret;
+            return FileIO.readContentFile(subfn);
         }
 
         /// <summary>
@@ -315,7 +308,7 @@ namespace TordeNo
 
             System.Collections.Generic.List<KMLTree> objectsTrees;
             int type;
-            string tmpStr;
+            string positionString;
             string[] parts;
             Vector2 pos;
             bool visible;
@@ -325,15 +318,14 @@ namespace TordeNo
             foreach (KMLTree objTree in objectsTrees)
             {
                 type = objTree.getInt("type", -1);
-                tmpStr = objTree.getString("position", "0;0");
-                parts = tmpStr.Split(';');
+                positionString = objTree.getString("position", "0;0");
+                parts = positionString.Split(';');
                 if (parts.Length != 2)
                     continue;
 
                 pos = new Vector2(Snippets.cpp.atof(parts[0], 0f), Snippets.cpp.atof(parts[1], 0f));
                 visible = objTree.getBool("visible", false);
                 
-                int eCount = enemyList.Count();
                 objectDispatcher((GameObjectEnum)type, pos, visible, objTree, out addedEnemy);
             }
 
@@ -417,8 +409,8 @@ namespace TordeNo
             {
                 case GameObjectEnum.PlayerStart:
                     startPosition = pos;
-                    string tmpString = tree.getString("startDirection","Up");
-					startDirection = (Direction4Ways)GTools.getEnumValueFromString(typeof(Direction4Ways), tmpString);
+                    string startDirectionString = tree.getString("startDirection","Up");
+					startDirection = (Direction4Ways)GTools.getEnumValueFromString(typeof(Direction4Ways), startDirectionString);
                     break;
                 case GameObjectEnum.Coin1:
                     MoneyObject newCoco = new MoneyObject();
