@@ -78,9 +78,7 @@ namespace TordeNo
 	
 	public Matrix getMatrix()
 	{
-		Matrix ret = Matrix.CreateLookAt(currentPos, currentTarget, Vector3.Up);		
-		
-		return ret;
+		return Matrix.CreateLookAt(currentPos, currentTarget, Vector3.Up);
 	}
 	
 	} //DebugCamera

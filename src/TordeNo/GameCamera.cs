@@ -65,15 +65,15 @@ namespace TordeNo
 	/// </summary>
 	private StaticCamera getNearestStaticCamera()
 	{
-		float t, tmppt = -1;
+		float distance, nearestDistance = -1;
 		StaticCamera ret = null;
 		
 		foreach(StaticCamera cam in g.level.cameraList)
 		{
-			t = cam.getGameDistanceTo(g.player.position.getVector2());
-			if (ret == null || t < tmppt)
+			distance = cam.getGameDistanceTo(g.player.position.getVector2());
+			if (ret == null || distance < nearestDistance)
 			{
-				tmppt = t;
+				nearestDistance = distance;
 				ret = cam;
 			}
 		}
@@ -165,8 +165,6 @@ namespace TordeNo
 	
 	private void calculaTarget()
 	{
-		Vector3 tmp = Vector3.Zero;
-		
 		currentTarget = g.player.position.getVector3() + new Vector3(0, 0.5f, 0);
 	}
 	
@@ -184,9 +182,7 @@ namespace TordeNo
 	public Matrix getMatrix()
 	{
 		// The eye is the player position plus the eased offset.
-		Matrix ret = Matrix.CreateLookAt(currentPos + currentDelta, currentTarget, Vector3.Up);
-		
-		return ret;
+		return Matrix.CreateLookAt(currentPos + currentDelta, currentTarget, Vector3.Up);
 	}
 	
 	} //GameCamera
