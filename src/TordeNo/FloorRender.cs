@@ -108,7 +108,7 @@ namespace TordeNo
             // 64x64 map split into 16x16 regions, which yields 16 vertex buffers when none comes
             // back empty.
             int fsz = 64 / 4;
-            int x, y, nfaces;
+            int x, y, nVertices;
 
             List<FloorVertexBufferInfo> bufferList = new List<FloorVertexBufferInfo>();
 
@@ -135,13 +135,13 @@ namespace TordeNo
 
                     addFloorBlock(lbatch, x, y, fsz);
 
-                    VertexBuffer vb = lbatch.getAsVertexBuffer(g.GraphicsDevice, BufferUsage.WriteOnly, out nfaces);
+                    VertexBuffer vb = lbatch.getAsVertexBuffer(g.GraphicsDevice, BufferUsage.WriteOnly, out nVertices);
 
                     if (vb != null)
                         bufferList.Add(new FloorVertexBufferInfo()
                         {
                             vertexBuffer = vb,
-                            nFaces = nfaces / 3,
+                            nFaces = nVertices / 3,
                             boundingBox = bbComputer,
                         });
                 }

@@ -130,17 +130,17 @@ namespace TordeNo
 			}
 
 			// Vertical placement of the side arrows; with the defaults, 80 + 580/2 - 40 = 330.
-			int x0 = (int)(upLeft.Y + downRight.Y / 2 - size / 2);
+			int sideY = (int)(upLeft.Y + downRight.Y / 2 - size / 2);
 
 			//derecha
 			g.spriteBatch.Draw(
-				tex, new Rectangle(g.guiWidth - size, x0, size, size), 
+				tex, new Rectangle(g.guiWidth - size, sideY, size, size), 
 				r, c
 			);
 
 			//izq
 			g.spriteBatch.Draw(
-				tex, new Rectangle(0, x0, size, size), 
+				tex, new Rectangle(0, sideY, size, size), 
 				r, c, 0, Vector2.Zero, SpriteEffects.FlipHorizontally, 0
 			);
 
@@ -251,8 +251,8 @@ namespace TordeNo
 			// Lifts the shadow slightly above the floor so it does not flicker against the floor
 			// surface it lies on.
 			float squish = 0.05f;
-			float uAux = FloorManager.getHeightAt(x, z);
-			return new Vector3(x, uAux + squish, z);
+			float floorHeight = FloorManager.getHeightAt(x, z);
+			return new Vector3(x, floorHeight + squish, z);
 		}
 
 		/// <summary>
