@@ -133,7 +133,7 @@ namespace TordeNo.AmbientOcclusion
             // This counts the rays that are not occluded. Doubling the fraction and clamping means
             // that half or more of the rays being free gives full brightness. For example, 40 free
             // rays out of 128 give 2*40/128 = 0.625.
-            int occluded = 0;
+            int freeRays = 0;
 
             //Extremadamente poc eficiente, Óbviament
             float maximumDistance = 4f;
@@ -144,23 +144,23 @@ namespace TordeNo.AmbientOcclusion
             {
                 if(!isOccluded(point, directionArray[i], maximumDistance))
                 {
-                    occluded++;
+                    freeRays++;
                 }
             }
 
-            return Tools.clampF(2f*(float)occluded / directionArray.Length, 0f, 1f);
+            return Tools.clampF(2f*freeRays / directionArray.Length, 0f, 1f);
         }
 
         public static void debugCalculateAmbientOcclusionForPoint(Vector3 point, 
             Vector3 dir)
         {
-            int occluded = 0;
+            int freeRays = 0;
 
             float maximumDistance = 4f;
 
             if (!isOccluded(point, dir, maximumDistance))
             {
-                occluded++;
+                freeRays++;
             }
         }
 
