@@ -65,17 +65,15 @@ namespace TordeNo
 		public Vector3 getVertexPosition(int nv)
 		{
 			int index = nv * stride + positionIndex;
-			Vector3 pos = new Vector3(
+			return new Vector3(
 				accumulatedData[index + 0], accumulatedData[index + 1], accumulatedData[index + 2]);
-			return pos;
 		}
 		
 		public Vector3 getVertexNormal(int nv)
 		{
 			int index = nv * stride + normalIndex;
-			Vector3 pos = new Vector3(
+			return new Vector3(
 				accumulatedData[index + 0], accumulatedData[index + 1], accumulatedData[index + 2]);
-			return pos;
 		}
 		
 		/// <summary>

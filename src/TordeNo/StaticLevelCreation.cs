@@ -57,7 +57,7 @@ namespace TordeNo
 
 		static float fracPart(float val)
 		{
-			return (float)val - (float)Math.Floor(val);
+			return val - (float)Math.Floor(val);
 		}
 
 		static void positionModifier(ref Vector3 pos, ref Vector3 normal, ref Vector2 tex)
@@ -137,8 +137,7 @@ namespace TordeNo
 			SBEffectManager.clear();
 			GC.Collect();
 
-			int currentWorld = g.currentWorld;
-			switch (currentWorld)
+			switch (g.currentWorld)
 			{
 				case 0:
 					baseTexture = null;
