@@ -21,9 +21,9 @@ namespace TordeNo {
 				g.player.forceDirectionUntilNextBoundary(directionChange);
 				return false;
 			}
-			// The difference is taken before the int cast so comparison still works when the
-			// millisecond counter wraps.
-			if( (int)(g.tordeNoTime.totalMilis - (lastChangeTime+500) ) < 0 )
+			// The difference is compared with zero, not the two times with each other, so the
+			// comparison still works when the millisecond counter wraps.
+			if( (g.tordeNoTime.totalMilis - (lastChangeTime+500) ) < 0 )
 				return false;
 			Sound.playSfx(Sound.coin);
 			FlyingCoconutManager.addCoconut(this);

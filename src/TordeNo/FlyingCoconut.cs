@@ -27,7 +27,7 @@ namespace TordeNo
 		{
 			timeLeft = timeToFly;
 			speed = (new Vector2(target.X, target.Y) - pos) / timeToFly;
-			sizeDelta = ((float)target.Width - size) / timeToFly;
+			sizeDelta = (target.Width - size) / timeToFly;
 		}
 
 		public bool update(TordeNoTime kgt)

@@ -13,8 +13,6 @@ namespace TordeNo
 
         private static void renderObject(GameObject obj)
         {
-            float objScale = obj.scale;
-
             #region lameBillboard
             // Lame billboards are drawn on their own path and never try a 3D model.
             if (obj is ILameBillboard)
