@@ -58,8 +58,7 @@ namespace TordeNo
 		/// </summary>
 		public static Texture2D createShadowTexture ()
 		{
-			// The hole and texture sizes must agree with the 128 stride used when writing data
-			// below. Changing texWidth alone would scatter pixels through the array.
+			// The data below is written with a texWidth stride, one row of texWidth pixels per j.
 			int holeWidth = 96;
 			int holeHeight = 96;
 			int texWidth = 128;
@@ -76,7 +75,7 @@ namespace TordeNo
 					float alpha = yAlphaValue * xAlphaValue;
 					// The texture is black throughout and only alpha varies. It is capped at 0.8
 					// so the centre never becomes fully opaque.
-					data [i + j * 128] = new Color (0, 0, 0, alpha * 0.8f);
+					data [i + j * texWidth] = new Color (0, 0, 0, alpha * 0.8f);
 				}
 			}
 			tex.SetData (data);
@@ -226,20 +225,20 @@ namespace TordeNo
 
 		public static Rectangle getSourceRectForSquarePhoto (int width, int height)
 		{
-			int square = 0, shorterSize = 0, size = 0, x = 0, z = 0;
+			int square = 0, longerSize = 0, size = 0, x = 0, y = 0;
 			Rectangle rsrc;
 			// Takes the largest centred square. For 100x160 the square is 100 and the y offset is
 			// (160-100)/2 = 30.
 			if (height >= width) {
 				square = width;
-				shorterSize = height;
-				size = shorterSize - square;
-				z = size / 2;
-				rsrc = new Rectangle (0, z, width, square);
+				longerSize = height;
+				size = longerSize - square;
+				y = size / 2;
+				rsrc = new Rectangle (0, y, width, square);
 			} else {
 				square = height;
-				shorterSize = width;
-				size = shorterSize - square;
+				longerSize = width;
+				size = longerSize - square;
 				x = size / 2;
 				rsrc = new Rectangle (x, 0, height, square);
 			}
@@ -306,9 +305,7 @@ namespace TordeNo
 
 			// Uses r = v - 2(v·n)n. This is a true reflection only if wall is a unit normal,
 			// because it is not normalized here.
-			Vector2 reflect = -2.0f * dot * wall + vector;
-
-			return reflect;
+			return -2.0f * dot * wall + vector;
 		}
 
 		public static float pointToLineDistanceSquared (Vector2 point,  Vector2 linePoint, Vector2 lineVector)
@@ -319,8 +316,8 @@ namespace TordeNo
 
 			var A = linePoint;
 			var B = linePoint + lineVector;
-			var angle = Vector2.Dot (point - A, B - A);
-			var n1 = A + angle * (B - A);
+			var projection = Vector2.Dot (point - A, B - A);
+			var n1 = A + projection * (B - A);
 			return (point - n1).LengthSquared ();
 		}
 
@@ -482,12 +479,12 @@ namespace TordeNo
 
 			// This is the w component of the clip-space position. The perspective divide is
 			// skipped when w is already 1, as with orthographic projections.
-			float a = (source.X * worldViewProjectionMatrix.M14) + (source.Y * worldViewProjectionMatrix.M24) + (source.Z * worldViewProjectionMatrix.M34) + worldViewProjectionMatrix.M44;
+			float w = (source.X * worldViewProjectionMatrix.M14) + (source.Y * worldViewProjectionMatrix.M24) + (source.Z * worldViewProjectionMatrix.M34) + worldViewProjectionMatrix.M44;
 
-			if (!WithinEpsilon (a, 1f)) {
-				result.X /= a;
-				result.Y /= a;
-				result.Z /= a;
+			if (!WithinEpsilon (w, 1f)) {
+				result.X /= w;
+				result.Y /= w;
+				result.Z /= w;
 			}
 			// Maps NDC x from -1..1 to viewport pixels. Y is flipped because screen y grows
 			// downward.
@@ -499,10 +496,10 @@ namespace TordeNo
 
 		static bool WithinEpsilon (float a, float b)
 		{
-			float num = a - b;
+			float diff = a - b;
 			// The tolerance is the smallest float denormal, so in practice this is an exact
 			// equality test.
-			return ((-1E-45f <= num) && (num <= 1E-45f));
+			return ((-1E-45f <= diff) && (diff <= 1E-45f));
 		}
 		#endregion
 
