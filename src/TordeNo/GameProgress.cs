@@ -10,7 +10,7 @@ namespace TordeNo
 		public int eatenPowerups = 0;
 		public int bestArcadeScore = 0;
 
-		public float[] trophyProgress = new float[64];
+		public float[] trophyProgress = new float[g.MaxTrophies];
 
 		/// <summary>
 		/// A value of -1 means no level has been beaten yet, so only index 0 is unlocked.
@@ -19,7 +19,7 @@ namespace TordeNo
 
 		public bool isLevelLocked(int nWorld, int nLevel)
 		{
-			int n = nWorld * 10 + nLevel;
+			int n = nWorld * g.NumLevelsPerWorld + nLevel;
 			
 			// Only the level right after the highest beaten one is unlocked. For example, with
 			// beatenLevels = 12, world 1 level 3 (index 13) is open and index 14 is locked.
@@ -32,7 +32,7 @@ namespace TordeNo
 		//returns true when level beaten for the first time
 		public bool levelBeated(int nWorld, int nLevel)
 		{
-			int n = nWorld * 10 + nLevel;
+			int n = nWorld * g.NumLevelsPerWorld + nLevel;
 			
 			// Replaying an earlier level never lowers beatenLevels.
 			if(beatenLevels < n)

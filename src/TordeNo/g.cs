@@ -26,8 +26,7 @@ namespace TordeNo
 		public const float HorizontalSpeedMultiplier = 0.88f;
 		public const int MaxWorlds = 32;
 		/// <summary>
-		/// GameProgress hard-codes 10 when it computes level indices, so this value and that
-		/// multiplier must stay equal.
+		/// GameProgress uses this as the multiplier when it computes level indices.
 		/// </summary>
 		public const int NumLevelsPerWorld = 10;
 		/// <summary>
@@ -205,13 +204,12 @@ namespace TordeNo
 		/// </summary>
 		public static void log(string str)
 		{
-			string str0 = string.Format("{0} ({2} ms.):{1}", value, str, tordeNoTime.totalMilis);
-			logText.Add(str0);
+			logText.Add(string.Format("{0} ({2} ms.):{1}", logCounter, str, tordeNoTime.totalMilis));
 			
 			if(logText.Count() > 16)
 				logText.RemoveAt(0);
 
-			value++;
+			logCounter++;
 		}
 		
 		public static bool pauseMode = false;
@@ -219,7 +217,7 @@ namespace TordeNo
 		public static bool dontMoveEnemies = false;
 		public static bool showEnemyInfo = false;
 		
-		private static int value = 0;
+		private static int logCounter = 0;
 
 		public static string no = "No";
 		public static string yes = "Yes";
