@@ -30,8 +30,7 @@ namespace TordeNo
 			writer.writeSerializedProperty("progress", g.progress);
 			// The file name is also passed to the encryption, and loadData passes the same name to
 			// decrypt, so both must change together.
-			MemoryStream ms2 = MemoryStreamEncryption.getEncryptedMemoryStream(ms, "commonData.kml");
-			FileIO.writeRoamingFile("commonData.kml", ms2);
+			FileIO.writeRoamingFile("commonData.kml", MemoryStreamEncryption.getEncryptedMemoryStream(ms, "commonData.kml"));
 		}
 
 
@@ -158,11 +157,11 @@ namespace TordeNo
 				g.interPartida = tree.getSerializedProperty("interPartida", typeof(InterPartida)) as InterPartida;
 				g.player = tree.getSerializedProperty("player", typeof(Player)) as Player;
 
-				var l = tree.getSerializedProperty("level", typeof(Level)) as Level;
+				var savedLevel = tree.getSerializedProperty("level", typeof(Level)) as Level;
 				// The deserialized level takes what it needs from the freshly loaded level before
 				// replacing it.
-				l.getFromUnserializedObject(g.level);
-				g.level = l;
+				savedLevel.getFromUnserializedObject(g.level);
+				g.level = savedLevel;
 				// The player model and object graphics are set up again after loading, since only
 				// the saved fields come back.
 				g.player.setPlayerModel();
@@ -207,8 +206,7 @@ namespace TordeNo
 				ms = GZipTools.getCompressedStream(ms);
 				ms = MemoryStreamEncryption.getEncryptedMemoryStream(ms, "tombstone.kml");
 				
-				string outputFileName = "tombstone.kml";
-				FileIO.writeLocalFile(outputFileName, ms);
+				FileIO.writeLocalFile("tombstone.kml", ms);
 			}
 			catch(Exception ex)
 			{
@@ -223,7 +221,7 @@ namespace TordeNo
 
 		public static bool isTombstoneAvailable()
 		{
-			return (FileIO.localFileExists(string.Format("{0}tombstone.kml", "")));
+			return FileIO.localFileExists("tombstone.kml");
 		}
 	}
 }
