@@ -26,8 +26,7 @@ namespace TordeNo
 			g.googleTracker.setUserID(g.anonymousUserId);
 			g.googleTracker.trackStart();
 			
-			string str = string.Format("{0} {1}", PlatformInfo.getPhoneManufacturer(), PlatformInfo.getPhoneModel());
-			g.googleTracker.trackEvent("device", str);
+			g.googleTracker.trackEvent("device", string.Format("{0} {1}", PlatformInfo.getPhoneManufacturer(), PlatformInfo.getPhoneModel()));
 			
 			g.loadPassed = true;
 		}
@@ -96,7 +95,7 @@ namespace TordeNo
 					
 		public static void initialize()
 		{
-			g.ownAds.reloadOwnAdInformation(13, g.cfg.country);
+			g.ownAds.reloadOwnAdInformation(g.gameID, g.cfg.country);
 			initializeAdverts();
 			initializeInterstitials();
 			
@@ -110,7 +109,7 @@ namespace TordeNo
 			// -1 means the first installed version has not been recorded yet; it is set only on
 			// the first session.
 			if (g.cfg.firstInstalledVersion == -1) {
-				g.cfg.firstInstalledVersion = 3;
+				g.cfg.firstInstalledVersion = XNAMain.gameVersion;
 			}
 			
 			g.isFaultyMali = AndroidTools.checkFaultyMaliShaders();

@@ -49,9 +49,7 @@ namespace TordeNo
             g.googleTracker.setUserID(g.anonymousUserId);
             g.googleTracker.trackStart();
 
-            string tmp = string.Format("{0} {1}", PlatformInfo.getPhoneManufacturer(), PlatformInfo.getPhoneModel());
-
-            g.googleTracker.trackEvent("device", tmp);
+            g.googleTracker.trackEvent("device", string.Format("{0} {1}", PlatformInfo.getPhoneManufacturer(), PlatformInfo.getPhoneModel()));
 
             g.loadPassed = true; // 2nd load finished
         }
