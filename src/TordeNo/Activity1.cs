@@ -42,8 +42,8 @@ public class Activity1 : AndroidGameActivity
 	/// Presents the dialog and registers the pending call so its result can reach the helper
 	/// through OnActivityResult.
 	/// </summary>
-	public void facebookUiHelperTrack(FacebookDialog c0) {
-		facebookUiHelper.TrackPendingDialogCall(c0.Present());
+	public void facebookUiHelperTrack(FacebookDialog dialog) {
+		facebookUiHelper.TrackPendingDialogCall(dialog.Present());
 	}
 
 	private RelativeLayout.LayoutParams getLayoutParams(LayoutRules vertical, LayoutRules horizontal)
@@ -93,7 +93,7 @@ public class Activity1 : AndroidGameActivity
 		// The game's own view fills the layout first; the hidden Facebook button is added on top
 		// of it.
 		layout.AddView ((View)game.Services.GetService (typeof(View)), viewLayoutParams);
-		g.facebook.facebookWrapper.createStealthFacebookButton(this, layout, "YOUR_FACEBOOK_APP_ID");
+		g.facebook.facebookWrapper.createStealthFacebookButton(this, layout, g.facebookAppID);
 		SetContentView (layout);
 
 		// Run is called last, after the content view is set, so the game starts with its view

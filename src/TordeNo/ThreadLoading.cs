@@ -208,8 +208,8 @@ namespace TordeNo
 			loadWallTextures();
 			yield return true;
 			// Nested loading steps are forwarded one at a time, with a yield after each.
-			var x = new Coroutine<bool>(loadCustomModels());
-			while(x.executeStep())
+			var modelLoading = new Coroutine<bool>(loadCustomModels());
+			while(modelLoading.executeStep())
 				yield return true;
 			
 			// Load special models that are not in SBManager
