@@ -232,8 +232,7 @@ namespace Snippets
 
       KMLTree tree;
 
-      byte[] rawData = webData;
-      tree = KMLTree.createKMLTree(rawData);
+      tree = KMLTree.createKMLTree(webData);
       if (tree == null)
       {
         OnAdError(this, new EventArgs());
@@ -264,12 +263,12 @@ namespace Snippets
 
       DorrarenTTPClient client = new DorrarenTTPClient();
       string fileName = cacheFileName;
-      client.GETAsync(imgUrl, (data, ex) => imageReceiveCallback2(data, ex, fileName));
+      client.GETAsync(imgUrl, (data, ex) => imageReceiveCallback(data, ex, fileName));
 
       AdUrl = linkUrl;
     }
 
-    private void imageReceiveCallback2(byte[] data, Exception e, string fileName)
+    private void imageReceiveCallback(byte[] data, Exception e, string fileName)
     {
       if ((data == null) || (data.Length == 0))
       {

@@ -85,11 +85,11 @@ namespace Snippets
             }
         }
 
-        private void processSearchHeaders(ref MemoryStream ms, out bool headersRemoved, out int contentLength, out string requestHeaders)
+        private void processSearchHeaders(ref MemoryStream ms, out bool headersRemoved, out int contentLength, out string replyHeaders)
         {
             headersRemoved = false;
             contentLength = -1;
-            requestHeaders = null;
+            replyHeaders = null;
 
             byte[] bb = ms.ToArray();
             if (bb == null)
@@ -104,23 +104,23 @@ namespace Snippets
                 return;
             }
 
-            int s1 = s.IndexOf("\r\n\r\n");
-            if (s1 == -1) return;
+            int headerEnd = s.IndexOf("\r\n\r\n");
+            if (headerEnd == -1) return;
 
 
             // we have the headers.  Extract the content length
-            string hds = s.Substring(0, s1);
-            requestHeaders = hds;
+            string hds = s.Substring(0, headerEnd);
+            replyHeaders = hds;
 
             int scl = hds.IndexOf("Content-Length:", StringComparison.OrdinalIgnoreCase);
             if (scl != -1)
             {
                 // this is a crude way of doing this, but do it anyway
                 string str = hds.Substring(scl + "Content-Length:".Length);
-                int str2 = str.IndexOf('\r');
-                if (str2 != -1)
+                int lineEnd = str.IndexOf('\r');
+                if (lineEnd != -1)
                 {
-                    str = str.Substring(0, str2);
+                    str = str.Substring(0, lineEnd);
                 }
 
                 contentLength = cpp.atoi(str);
@@ -128,7 +128,7 @@ namespace Snippets
 
             ms = new MemoryStream();
             // write back the excess to the memory stream
-            ms.Write(bb, s1 + 4, bb.Length - s1 - 4);
+            ms.Write(bb, headerEnd + 4, bb.Length - headerEnd - 4);
 
             headersRemoved = true;
         }
@@ -172,7 +172,7 @@ namespace Snippets
         {
             bool headersRemoved = false;
             int contentLength = 0;
-            string requestHeaders = null;
+            string replyHeaders = null;
 
 
             byte[] data = new byte[16384];
@@ -229,7 +229,7 @@ namespace Snippets
                     if (!headersRemoved)
                     {
                         // this is going to remove the headers for us
-                        this.processSearchHeaders(ref ms, out headersRemoved, out contentLength, out requestHeaders);
+                        this.processSearchHeaders(ref ms, out headersRemoved, out contentLength, out replyHeaders);
 
                     }
                     //if we have removed the header AND seen enough content (or, with no length given, the end), break out of this loop!
@@ -240,7 +240,7 @@ namespace Snippets
                 //hand over our captured data
 
                 this.receivedData = ms.ToArray();
-                this.receivedHeaders = requestHeaders;
+                this.receivedHeaders = replyHeaders;
 
 
                 socket.Close();
@@ -265,12 +265,12 @@ namespace Snippets
 
             string hostName = uriSource.Host;
 
-            string pathPlusHost = uriSource.PathAndQuery;
+            string pathAndQuery = uriSource.PathAndQuery;
 
 
             //build up the HTTP request
             string httpGetRequest = "";
-            httpGetRequest += string.Format("GET {0} HTTP/1.1\r\n", pathPlusHost);
+            httpGetRequest += string.Format("GET {0} HTTP/1.1\r\n", pathAndQuery);
             httpGetRequest += "Host: " + hostName + "\r\n";
 
             //custom headers next
