@@ -79,15 +79,15 @@ namespace Snippets
 
 		public override void startServingAds(Rectangle rect)
 		{
-			bool test = false;
+			bool isPowerVR = false;
 			if (adView == null)
 			{
 				string gpuName = PlatformInfo.getGPU();
 				if (gpuName.ToLower().Contains("powervr"))
 				{
-					test = true;
+					isPowerVR = true;
 				}
-				if (test && disableOnPowerVR)
+				if (isPowerVR && disableOnPowerVR)
 				{
 					return;
 				}

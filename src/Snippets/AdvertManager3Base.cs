@@ -302,8 +302,8 @@ namespace Snippets
           startCurrentManager();
         }
 
-        bool updateResult = !updateCurrentManager();
-        if (updateResult)
+        bool managerFinished = !updateCurrentManager();
+        if (managerFinished)
         {
           stopCurrentManager();
           processCurrentAdvertConfiguration();

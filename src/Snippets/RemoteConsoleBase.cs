@@ -71,15 +71,15 @@ namespace Snippets
 
         protected void send(string str)
         {
-            byte[] glarp = cpp.stringToBytes(str);
-            byte[] buffer = new byte[4 + glarp.Length];
+            byte[] messageBytes = cpp.stringToBytes(str);
+            byte[] buffer = new byte[4 + messageBytes.Length];
 
-            buffer[0] = (byte)glarp.Length;
-            buffer[1] = (byte)(glarp.Length >> 8);
-            buffer[2] = (byte)(glarp.Length >> 16);
-            buffer[3] = (byte)(glarp.Length >> 24);
+            buffer[0] = (byte)messageBytes.Length;
+            buffer[1] = (byte)(messageBytes.Length >> 8);
+            buffer[2] = (byte)(messageBytes.Length >> 16);
+            buffer[3] = (byte)(messageBytes.Length >> 24);
 
-            Buffer.BlockCopy(glarp, 0, buffer, 4, glarp.Length);
+            Buffer.BlockCopy(messageBytes, 0, buffer, 4, messageBytes.Length);
 
             SocketAsyncEventArgs socketEventArg = new SocketAsyncEventArgs();
             socketEventArg.SetBuffer(buffer, 0, buffer.Length);
