@@ -103,7 +103,7 @@ namespace Snippets
                 if (strList[i].Length == 0)
                     break;
                 int iOut = cpp.atoi(strList[i]);
-                if (iOut != 13) // list id 13 is never added
+                if (iOut != TordeNo.g.gameID) // list id 13 is never added
                     outputList.Add(iOut);
             }
             return outputList;
@@ -146,8 +146,7 @@ namespace Snippets
             // Line breaks are removed first, so the same text with LF or CRLF endings gives the
             // same checksum.
             string str = cfg.ownAdsString.Replace("\r", "").Replace("\n", "");
-            int crc = Tools.checksum24bits(str);
-            return crc;
+            return Tools.checksum24bits(str);
         }
 
         public bool reloadOwnAdInformation(int currentGameID, string country)
@@ -340,8 +339,7 @@ namespace Snippets
         {
             // Resetting first makes the walk return the first usable entry of the order list.
             cfg.currentOwnAd = 0; // use always the first item
-            AdElement element = getBannerInOrder();
-            return element;
+            return getBannerInOrder();
         }
 
         /// <summary>
@@ -478,7 +476,7 @@ namespace Snippets
                         playBackSound();
                         internalDismissAd();
                         TordeNo.g.googleTracker.trackEvent("fullAdvert", "moreGames", adType);
-                        Tools.openOurGames(13, TordeNo.g.cfg.onlineID);
+                        Tools.openOurGames(TordeNo.g.gameID, TordeNo.g.cfg.onlineID);
                         break;
                 }
             }
