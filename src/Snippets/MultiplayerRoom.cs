@@ -111,7 +111,6 @@ namespace Snippets
                     try
                     {
                         byte[] fileData = _clientReader.EndReceive(asyncRes, ref localEndPoint);
-                        string str = cpp.bytesToString(fileData);
 
                         lock (receivedMessages)
                         {

@@ -25,7 +25,7 @@ namespace Snippets
 			var extras = intent.Extras;
 			if (extras != null)
 			{
-				referrer = (string) extras.GetString("referrer");
+				referrer = extras.GetString("referrer");
 				if (string.IsNullOrEmpty (referrer)) {
 					// Marker value so an empty referrer is still logged distinctly.
 					referrer = "NO_REFERRER_SET";				
