@@ -103,7 +103,7 @@ namespace Snippets
                 if (strList[i].Length == 0)
                     break;
                 int iOut = cpp.atoi(strList[i]);
-                if (iOut != TordeNo.g.gameID) // list id 13 is never added
+                if (iOut != TordeNo.g.gameID) // this game's own id is never added
                     outputList.Add(iOut);
             }
             return outputList;

@@ -119,7 +119,7 @@ namespace TordeNo.Menu
                     case "freeGames":
 						Sound.playSfx(Sound.back);
                         g.googleTracker.trackEvent("mainMenu", "moreGames", "");
-                        Tools.openOurGames(13, g.cfg.onlineID);
+                        Tools.openOurGames(g.gameID, g.cfg.onlineID);
                         break;
                         
                     case "noAds":

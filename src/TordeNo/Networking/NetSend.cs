@@ -55,7 +55,7 @@ namespace TordeNo.Networking
         public static void hello()
         {
             KMLWriter kml = new KMLWriter(new System.IO.MemoryStream());
-            kml.writeProperty("gameID", 13);
+            kml.writeProperty("gameID", g.gameID);
             kml.writeProperty("version", 3);
             kml.writeProperty("device", string.Format("{0} {1}", PlatformInfo.getPhoneManufacturer(), PlatformInfo.getPhoneModel()));
             kml.writeProperty("osVer", PlatformInfo.getOSVersion());

@@ -107,7 +107,7 @@ namespace TordeNo.Networking
 						g.ownAds.setConfigurationString(attrStr);
 						// Reloads own-ad information with the same game id, 13, that getAdInfo
 						// sends, filtered by the country.
-						g.ownAds.reloadOwnAdInformation(13, g.cfg.country);
+						g.ownAds.reloadOwnAdInformation(g.gameID, g.cfg.country);
 					}break;
 					
 					case "time":{
@@ -152,7 +152,7 @@ namespace TordeNo.Networking
         {
             KMLWriter kml;
             kml = new KMLWriter(new MemoryStream());
-            kml.writeProperty("gameID", 13);
+            kml.writeProperty("gameID", g.gameID);
             return kml;
         }
 
