@@ -42,7 +42,7 @@ namespace Snippets
     }
   }
 
-  abstract class GMButtonyy : GMWidget
+  abstract class GMButton : GMWidget
   {
     public delegate void ButtonCallback(int x, int y);  // this is where to add additional event data
     // use OnTap += handler to register interest
