@@ -264,7 +264,7 @@ namespace TordeNo.Menu
             
             
             
-            MenuPopups.setupOrtographic3D();
+            MenuPopups.setupPerspective3D();
             
             float t = g.tordeNoTime.totalMilis / 1000f;
             // Rotation is held at zero, so the animal always faces the same way.

@@ -293,11 +293,11 @@ class MenuPopups : GenericMenu
 		}
 
 		/// <summary>
-		/// Despite the name, this sets up a perspective camera: a 40 degree field of view, looking
+		/// Sets up a perspective camera for the menus' 3D models: a 40 degree field of view, looking
 		/// from z=10 at the origin with near/far planes of 0.1 and 1300. It also sets the depth,
 		/// blend, cull and sampler states that the 3D model render needs.
 		/// </summary>
-		public static void setupOrtographic3D()
+		public static void setupPerspective3D()
 		{
 			g.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
 			g.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
@@ -320,7 +320,7 @@ class MenuPopups : GenericMenu
 			MenuMain.drawBackground(true);
 			g.guiSpriteBatch.End();
 			GTools.beginGuiSpriteBatch(SpriteSortMode.Deferred, null, null, null, null);
-			setupOrtographic3D();
+			setupPerspective3D();
 			GTools.drawMenuBase(title, 96);
 
 			printText(yPos, 30, text);
@@ -531,7 +531,7 @@ class MenuPopups : GenericMenu
 			MenuMain.drawBackground(true);
 			g.guiSpriteBatch.End();
 			GTools.beginGuiSpriteBatch(SpriteSortMode.Deferred, null, null, null, null);
-			setupOrtographic3D();
+			setupPerspective3D();
 			GTools.drawMenuBase("CONTINUE GAME", 80);
 
 			printText(420, 30,
@@ -563,7 +563,7 @@ class MenuPopups : GenericMenu
 			MenuMain.drawBackground(true);
 			g.guiSpriteBatch.End();
 			GTools.beginGuiSpriteBatch(SpriteSortMode.Deferred, null, null, null, null);
-			setupOrtographic3D();
+			setupPerspective3D();
 			GTools.drawMenuBase("RATE US!", 80);
 
 			printText(400, 30,
@@ -593,7 +593,7 @@ class MenuPopups : GenericMenu
 			MenuMain.drawBackground(true);
 			g.guiSpriteBatch.End();
 			GTools.beginGuiSpriteBatch(SpriteSortMode.Deferred, null, null, null, null);
-			setupOrtographic3D();
+			setupPerspective3D();
 
 			printText(490, 30,
 					@"Download our newest

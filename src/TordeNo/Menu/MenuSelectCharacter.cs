@@ -121,7 +121,7 @@ namespace TordeNo.Menu {
 			// between two sprite batches.
 			GTools.beginGuiSpriteBatch(SpriteSortMode.Deferred,null,null,null,null);
 
-			MenuPopups.setupOrtographic3D();
+			MenuPopups.setupPerspective3D();
 			// Using total elapsed milliseconds as the angle turns every model at one radian per
 			// second, all in sync.
 			float seconds=g.tordeNoTime.totalMilis/1000.0f;
