@@ -22,7 +22,7 @@ namespace TordeNo
 			GameStorage.loadNetworkThreadData();
 			NetThread.start();
 			
-			g.googleTracker = new GoogleTracker(XNAMain.getGoogleTrackerID(), "pacman", Tools.getGameVersionString(true), new GoogleTracker.CheckExitAppFunc(isAppExiting), new GoogleTracker.GetTimeInMilisFunc(() => { return g.tordeNoTime.totalMilis; }));
+			g.googleTracker = new GoogleTracker(XNAMain.getGoogleTrackerID(), g.appGenericName, Tools.getGameVersionString(true), new GoogleTracker.CheckExitAppFunc(isAppExiting), new GoogleTracker.GetTimeInMilisFunc(() => { return g.tordeNoTime.totalMilis; }));
 			g.googleTracker.setUserID(g.anonymousUserId);
 			g.googleTracker.trackStart();
 			

@@ -206,7 +206,7 @@ namespace TordeNo
             {
                 // Horizontal moves go at 88% speed, for example 4.5 × 0.88 ≈ 3.96 cells per
                 // second.
-                moveStep *= 0.88f;
+                moveStep *= g.HorizontalSpeedMultiplier;
             }
 
             switch (dir)

@@ -74,7 +74,7 @@ namespace TordeNo.Menu {
 			int yStep=180;
 			int yStart=120;
 			x=g.guiWidth/2;
-			for(int i=0;i<6;i++) {
+			for(int i=0;i<g.CurrentWorlds;i++) {
 				// Even i goes in the left column (x-90) and odd i in the right column (x+90). Each
 				// pair shares a row, and rows are 180 apart starting at y=120.
 				x=g.guiWidth/2 - 90*(i%2==0?1:-1);
